@@ -1,0 +1,17 @@
+using QuickLook;
+
+namespace Telbera.Common.iOS.Code
+{
+    /// <summary>
+    /// Keeps one preview item for a Quick Look controller.
+    /// </summary>
+    public class PreviewControllerDataSource : QLPreviewControllerDataSource
+    {
+        readonly QLPreviewItem _item;
+
+        public PreviewControllerDataSource(QLPreviewItem item)
+        {
+            _item = item;
+        }
+    }
+}
