@@ -16,8 +16,6 @@ using Telbera.MobileAction.iOS.DependencyService;
 using Telbera.MobileAction.iOS.Helpers;
 using Telbera.MobileAction.iOS.Renderers;
 using Foundation;
-using Matcha.BackgroundService;
-using Matcha.BackgroundService.iOS;
 using Newtonsoft.Json;
 using UIKit;
 using UserNotifications;

@@ -1,7 +1,6 @@
 using System.Net.Http;
 using System.Security.Authentication;
 using Telbera.Common.ADFS;
-using Telbera.Common.Http;
 using Telbera.Common.Logger;
 using Telbera.MobileAction.DependencyService;
 using Telbera.MobileAction.iOS.DependencyService;
@@ -9,6 +8,7 @@ using Foundation;
 using Newtonsoft.Json;
 using UIKit;
 
+[assembly: Xamarin.Forms.Dependency(typeof(AdalAuthenticator))]
 namespace Telbera.MobileAction.iOS.DependencyService
 {
     public class AdalAuthenticator : IAdalAuthenticator

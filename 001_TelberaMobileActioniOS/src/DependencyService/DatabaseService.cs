@@ -1,9 +1,8 @@
-using Telbera.Cloud.Apps.Database;
 using Telbera.MobileAction.DependencyService;
-using SQLite;
 using Xamarin.Forms;
 using IO = System.IO;
 
+[assembly: Dependency(typeof(Telbera.MobileAction.iOS.DependencyService.DatabaseService))]
 namespace Telbera.MobileAction.iOS.DependencyService
 {
     /// <summary>

@@ -4,6 +4,7 @@ using Foundation;
 using UIKit;
 using UserNotifications;
 
+[assembly: Xamarin.Forms.Dependency(typeof(DeviceInstallationService))]
 namespace Telbera.MobileAction.iOS.DependencyService
 {
     public class DeviceInstallationService : IDeviceInstallationService
@@ -17,10 +18,14 @@ namespace Telbera.MobileAction.iOS.DependencyService
         private string _token;
 
         /// <summary>
-        /// Write-only. The token set by the app delegate is kept in _token.
+        /// The token set by the app delegate, kept in _token and read by the registration.
         /// </summary>
         public string Token
         {
+            get
+            {
+                return _token;
+            }
             set
             {
                 _token = value;

@@ -3,19 +3,18 @@ using System.Threading.Tasks;
 using Telbera.MobileAction.ContentPages;
 using Telbera.MobileAction.DependencyService;
 using Telbera.MobileAction.Models;
-using AVFoundation;
 using Foundation;
 using MobileCoreServices;
 using UIKit;
 using Xamarin.Forms;
 
+[assembly: Dependency(typeof(Telbera.MobileAction.iOS.DependencyService.FileService))]
 namespace Telbera.MobileAction.iOS.DependencyService
 {
     using System;
     using System.IO;
     using System.Runtime.CompilerServices;
     using Newtonsoft.Json;
-    using ObjCRuntime;
     using static Helpers.Helpers;
 
     /// <summary>

@@ -7,8 +7,6 @@ using Telbera.MobileAction.DependencyService;
 using Telbera.MobileAction.Helpers;
 using Telbera.MobileAction.LocalData.FileSystem;
 using Telbera.MobileAction.LocalData.FileSystem.FileFinder.Documents;
-using AVFoundation;
-using Company.MobileAction.Abstractions.Helpers;
 using CoreGraphics;
 using Foundation;
 using Newtonsoft.Json;
@@ -17,8 +15,8 @@ using UserNotifications;
 using Xamarin.Essentials;
 using Xamarin.Forms;
 using CryptoEngine = Telbera.CloudSync.Common.CloudPersistence.CryptoEngine;
-using Resx = Company.MobileAction.Abstractions.Helpers.AppResources;
 
+[assembly: Dependency(typeof(Telbera.MobileAction.iOS.DependencyService.NotificationService))]
 namespace Telbera.MobileAction.iOS.DependencyService
 {
     using Telbera.MobileAction.iOS.Code;

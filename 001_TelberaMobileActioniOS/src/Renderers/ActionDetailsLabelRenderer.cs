@@ -9,6 +9,7 @@ using Xamarin.Forms;
 using Xamarin.Forms.Platform.iOS;
 using static Xamarin.Forms.Platform.iOS.TableViewRenderer;
 
+[assembly: ExportRenderer(typeof(ActionDetailsLabel), typeof(Telbera.MobileAction.iOS.Renderers.ActionDetailsLabelRenderer))]
 namespace Telbera.MobileAction.iOS.Renderers
 {
     public class ActionDetailsLabelRenderer : VisualElementRenderer<ActionDetailsLabel>

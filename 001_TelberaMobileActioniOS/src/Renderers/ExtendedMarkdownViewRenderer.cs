@@ -5,6 +5,7 @@ using WebKit;
 using Xamarin.Forms;
 using Xamarin.Forms.Platform.iOS;
 
+[assembly: ExportRenderer(typeof(ExtendedMarkdownView), typeof(ExtendedMarkdownViewRenderer))]
 namespace Telbera.MobileAction.iOS.Renderers
 {
     /// <summary>

@@ -4,6 +4,7 @@ using UIKit;
 using Xamarin.Forms;
 using Xamarin.Forms.Platform.iOS;
 
+[assembly: ExportRenderer(typeof(Picker), typeof(ExtendedPickerRenderer))]
 namespace Telbera.MobileAction.iOS.Renderers
 {
     public class ExtendedPickerRenderer : PickerRenderer

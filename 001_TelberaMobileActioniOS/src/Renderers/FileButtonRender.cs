@@ -7,6 +7,7 @@ using Xamarin.Forms.Platform.iOS;
 using static Xamarin.Forms.Platform.iOS.TableViewRenderer;
 using ImageButton = Telbera.Common.Controls.ImageButton;
 
+[assembly: ExportRenderer(typeof(Telbera.MobileAction.Controls.FileButton), typeof(Telbera.MobileAction.iOS.Renderers.FileButtonRender))]
 namespace Telbera.MobileAction.iOS.Renderers
 {
     public class FileButtonRender : VisualElementRenderer<ImageButton>

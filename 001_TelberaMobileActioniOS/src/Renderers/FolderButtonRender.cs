@@ -6,6 +6,7 @@ using Xamarin.Forms;
 using Xamarin.Forms.Platform.iOS;
 using ImageButton = Telbera.Common.Controls.ImageButton;
 
+[assembly: ExportRenderer(typeof(Telbera.MobileAction.Controls.FolderButton), typeof(Telbera.MobileAction.iOS.Renderers.FolderButtonRender))]
 namespace Telbera.MobileAction.iOS.Renderers
 {
     public class FolderButtonRender : VisualElementRenderer<ImageButton>

@@ -3,6 +3,7 @@ using UIKit;
 using Xamarin.Forms;
 using Xamarin.Forms.Platform.iOS;
 
+[assembly: ExportRenderer(typeof(Image), typeof(ImageScaleRenderer))]
 namespace Telbera.MobileAction.iOS.Renderers
 {
     public class ImageScaleRenderer : ImageRenderer

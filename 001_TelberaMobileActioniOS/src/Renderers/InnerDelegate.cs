@@ -3,7 +3,6 @@ using UIKit;
 using Xamarin.Forms;
 using Xamarin.Forms.Platform.iOS;
 using WebKit;
-using ObjCRuntime;
 using Telbera.MobileAction.Controls;
 using Xamarin.Forms.PlatformConfiguration.iOSSpecific;
 using Telbera.Common.Interfaces;

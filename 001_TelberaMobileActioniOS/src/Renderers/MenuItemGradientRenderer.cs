@@ -7,6 +7,7 @@ using UIKit;
 using Xamarin.Forms;
 using Xamarin.Forms.Platform.iOS;
 
+[assembly: ExportRenderer(typeof(MenuListItem), typeof(MenuItemGradientRenderer))]
 namespace Telbera.MobileAction.iOS.Renderers
 {
     /// <summary>

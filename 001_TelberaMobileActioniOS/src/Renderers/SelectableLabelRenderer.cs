@@ -5,6 +5,7 @@ using UIKit;
 using Xamarin.Forms;
 using Xamarin.Forms.Platform.iOS;
 
+[assembly: ExportRenderer(typeof(SelectableLabel), typeof(SelectableLabelRenderer))]
 namespace Telbera.MobileAction.iOS.Renderers
 {
     public class SelectableLabelRenderer : ViewRenderer<SelectableLabel, UITextView>
@@ -22,6 +23,7 @@ namespace Telbera.MobileAction.iOS.Renderers
                 uiTextView = new UITextView(CoreGraphics.CGRect.Empty)
                 {
                     ScrollEnabled = false,
+                    Text = Element.Text,
                     Editable = false,
                     TextColor = Element.TextColor.ToUIColor(),
                     ContentInset = new UIEdgeInsets(-5, -5, 0, 0),

@@ -7,6 +7,7 @@ using UIKit;
 using Xamarin.Forms;
 using Xamarin.Forms.Platform.iOS;
 
+[assembly: ExportRenderer(typeof(ThemeButton), typeof(ThemeButtonRenderer))]
 namespace Telbera.MobileAction.iOS.Renderers
 {
     public class ThemeButtonRenderer : ButtonRenderer

@@ -13,5 +13,15 @@ namespace Telbera.Common.iOS.Code
         {
             _item = item;
         }
+
+        public override nint PreviewItemCount(QLPreviewController controller)
+        {
+            return 1;
+        }
+
+        public override IQLPreviewItem GetPreviewItem(QLPreviewController controller, nint index)
+        {
+            return _item;
+        }
     }
 }

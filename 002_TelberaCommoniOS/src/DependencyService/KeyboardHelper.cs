@@ -1,6 +1,5 @@
 using System;
 using Telbera.Common.DependencyService;
-using Telbera.Common.Extensions;
 using Telbera.Common.iOS.DependencyService;
 using Foundation;
 using UIKit;

@@ -5,6 +5,7 @@ using Telbera.Common.iOS.Renderers;
 using UIKit;
 using Xamarin.Forms;
 using Xamarin.Forms.Platform.iOS;
+using CheckBox = Telbera.Common.Controls.CheckBox;
 
 [assembly: ResolutionGroupName ("Telbera")]
 [assembly: ExportRenderer (typeof (CheckBox), typeof (CheckBoxRenderer))]

@@ -1,7 +1,6 @@
 using System;
 using System.ComponentModel;
 using Telbera.Common.Controls;
-using Telbera.Common.Extensions;
 using Telbera.Common.iOS.Renderers;
 using CoreAnimation;
 using CoreGraphics;

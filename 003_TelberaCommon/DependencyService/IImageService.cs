@@ -1,0 +1,9 @@
+namespace Telbera.Common.DependencyService
+{
+    /// <summary>
+    /// Marker service for platform image helpers; it declares no members.
+    /// </summary>
+    public interface IImageService
+    {
+    }
+}

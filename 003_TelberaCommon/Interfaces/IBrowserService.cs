@@ -1,0 +1,7 @@
+namespace Telbera.Common.Interfaces
+{
+    public interface IBrowserService
+    {
+        void OpenBrowser(string url);
+    }
+}

@@ -1,0 +1,7 @@
+namespace Telbera.MobileAction.DependencyService
+{
+    public interface IAdalAuthenticator
+    {
+        void ClearADFS();
+    }
+}

@@ -1,0 +1,6 @@
+namespace Telbera.MobileAction.DependencyService
+{
+    public interface IDatabaseService
+    {
+    }
+}

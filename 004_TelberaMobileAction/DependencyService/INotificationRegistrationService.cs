@@ -1,0 +1,9 @@
+using System.Threading.Tasks;
+
+namespace Telbera.MobileAction.DependencyService
+{
+    public interface INotificationRegistrationService
+    {
+        Task RegisterDevice();
+    }
+}

@@ -1,0 +1,29 @@
+// Stand-in for Xamarin.Essentials' iOS Preferences: settings kept in NSUserDefaults.StandardUserDefaults, as on iOS.
+using Foundation;
+
+namespace Xamarin.Essentials;
+
+public static class Preferences
+{
+    static NSUserDefaults Defaults => NSUserDefaults.StandardUserDefaults;
+
+    public static bool ContainsKey(string key) => Defaults.ObjectForKey(key) != null;
+    public static bool Contains(string key) => ContainsKey(key);
+    public static void Remove(string key) => Defaults.RemoveObject(key);
+
+    public static void Set(string key, string value)
+    {
+        if (value == null)
+        {
+            Defaults.RemoveObject(key);
+        }
+        else
+        {
+            Defaults.SetString(value, key);
+        }
+    }
+
+    public static void Set(string key, bool value) => Defaults.SetBool(value, key);
+    public static string Get(string key, string defaultValue) => ContainsKey(key) ? Defaults.StringForKey(key) : defaultValue;
+    public static bool Get(string key, bool defaultValue) => ContainsKey(key) ? Defaults.BoolForKey(key) : defaultValue;
+}
