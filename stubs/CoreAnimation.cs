@@ -8,61 +8,35 @@ namespace CoreAnimation;
 
 public class CALayer : NSObject
 {
-    readonly List<CALayer> _sublayers = new();
-    bool _needsLayout;
+	readonly List<CALayer> _sublayers = new();
+	CALayer _superLayer;
 
-    public CGRect Frame { get; set; }
-    public nfloat BorderWidth { get; set; }
-    public CALayer SuperLayer { get; private set; }
-    public CALayer[] Sublayers => _sublayers.Count == 0 ? null : _sublayers.ToArray();
+	public CGRect Frame { get; set; }
+	public nfloat BorderWidth { get; set; }
+	public CALayer[] Sublayers => _sublayers.Count == 0 ? null : _sublayers.ToArray();
+	public void AddSublayer(CALayer layer) => InsertSublayer(layer, _sublayers.Count);
 
-    public void AddSublayer(CALayer layer) => InsertSublayer(layer, _sublayers.Count);
+	public void InsertSublayer(CALayer layer, int index)
+	{
+		layer.RemoveFromSuperLayer();
+		_sublayers.Insert(Math.Min(index, _sublayers.Count), layer);
+		layer._superLayer = this;
+	}
 
-    public void InsertSublayer(CALayer layer, int index)
-    {
-        layer.RemoveFromSuperLayer();
-        _sublayers.Insert(Math.Min(index, _sublayers.Count), layer);
-        layer.SuperLayer = this;
-    }
+	public void RemoveFromSuperLayer()
+	{
+		_superLayer?._sublayers.Remove(this);
+		_superLayer = null;
+	}
 
-    public void RemoveFromSuperLayer()
-    {
-        SuperLayer?._sublayers.Remove(this);
-        SuperLayer = null;
-    }
-
-    // The next run loop pass lays the layer out.
-    public void SetNeedsLayout()
-    {
-        if (_needsLayout)
-        {
-            return;
-        }
-
-        _needsLayout = true;
-        NSRunLoop.Main.Post(LayoutIfNeeded);
-    }
-
-    public bool NeedsLayout() => _needsLayout;
-
-    public void LayoutIfNeeded()
-    {
-        if (_needsLayout)
-        {
-            _needsLayout = false;
-            LayoutSublayers();
-        }
-    }
-
-    public virtual void LayoutSublayers()
-    {
-    }
+	// Layers are not laid out in the stand-in.
+	public void SetNeedsLayout()
+	{
+	}
 }
 
 public class CAGradientLayer : CALayer
 {
-    public CGColor[] Colors { get; set; }
-    public NSNumber[] Locations { get; set; }
-    public CGPoint StartPoint { get; set; } = new CGPoint((nfloat)0.5, 0);
-    public CGPoint EndPoint { get; set; } = new CGPoint((nfloat)0.5, 1);
+	public CGColor[] Colors { get; set; }
+	public NSNumber[] Locations { get; set; }
 }

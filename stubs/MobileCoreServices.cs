@@ -3,6 +3,6 @@ namespace MobileCoreServices;
 
 public static class UTType
 {
-    public const string Data = "public.data";
-    public const string Folder = "public.folder";
+	public const string Data = "public.data";
+	public const string Folder = "public.folder";
 }

@@ -1,4 +1,4 @@
-// Stand-in for Xamarin.iOS QuickLook: preview items and the preview controller that reads them from its data source.
+// Stand-in for Xamarin.iOS QuickLook: preview items and the preview controller with its data source.
 using Foundation;
 using UIKit;
 
@@ -6,31 +6,24 @@ namespace QuickLook;
 
 public interface IQLPreviewItem
 {
-    NSUrl ItemUrl { get; }
-    string ItemTitle { get; }
+	NSUrl ItemUrl { get; }
+	string ItemTitle { get; }
 }
 
 public abstract class QLPreviewItem : NSObject, IQLPreviewItem
 {
-    public virtual string ItemTitle => null;
-    public virtual NSUrl ItemUrl => null;
+	public virtual string ItemTitle => null;
+	public virtual NSUrl ItemUrl => null;
 }
 
 public abstract class QLPreviewControllerDataSource : NSObject
 {
-    public abstract nint PreviewItemCount(QLPreviewController controller);
-    public abstract IQLPreviewItem GetPreviewItem(QLPreviewController controller, nint index);
+	public abstract nint PreviewItemCount(QLPreviewController controller);
+	public abstract IQLPreviewItem GetPreviewItem(QLPreviewController controller, nint index);
 }
 
 public class QLPreviewController : UIViewController
 {
-    public QLPreviewControllerDataSource DataSource { get; set; }
-    public nint CurrentPreviewItemIndex { get; set; }
-
-    public IQLPreviewItem CurrentPreviewItem =>
-        DataSource != null && CurrentPreviewItemIndex < DataSource.PreviewItemCount(this) ? DataSource.GetPreviewItem(this, CurrentPreviewItemIndex) : null;
-
-    public void ReloadData()
-    {
-    }
+	public QLPreviewControllerDataSource DataSource { get; set; }
+	public IQLPreviewItem CurrentPreviewItem => DataSource?.GetPreviewItem(this, 0);
 }

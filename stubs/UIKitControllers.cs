@@ -1,10 +1,8 @@
-// Stand-in for Xamarin.iOS UIKit view controllers: UIViewController (view loading, appearance, child controllers,
-// modal presentation printed as iOS would show it), storyboards read from Xcode .storyboard XML beside the app,
-// split view and popover controllers, and the document picker and document menu.
+// Stand-in for Xamarin.iOS UIKit view controllers: presentation, storyboards, the document picker and menu.
+#pragma warning disable CS9113 // a stand-in may ignore an argument
 using System;
 using System.IO;
 using System.Linq;
-using System.Reflection;
 using System.Xml.Linq;
 using Foundation;
 
@@ -12,238 +10,211 @@ namespace UIKit;
 
 public class UIViewController : NSObject
 {
-    UIView _view;
-    bool _appeared;
+	UIView _view;
+	bool _appeared;
 
-    public UIViewController()
-    {
-    }
+	public UIView View
+	{
+		get
+		{
+			if (_view == null)
+			{
+				View = new UIView(UIScreen.MainScreen.Bounds);
+			}
 
-    protected internal UIViewController(IntPtr handle)
-    {
-    }
+			return _view;
+		}
+		set
+		{
+			_view = value;
+			value.Controller = this;
+		}
+	}
 
-    public UIView View
-    {
-        get
-        {
-            if (_view == null)
-            {
-                LoadView();
-                ViewDidLoad();
-            }
+	public UIViewController ParentViewController { get; private set; }
+	public UIViewController PresentedViewController { get; private set; }
+	public UIViewController PresentingViewController { get; private set; }
+	public virtual void AddChildViewController(UIViewController childController) => childController.ParentViewController = this;
 
-            return _view;
-        }
-        set
-        {
-            _view = value;
-            value.Controller = this;
-        }
-    }
+	public virtual void ViewWillAppear(bool animated)
+	{
+	}
 
-    public string Title { get; set; }
-    public UIViewController ParentViewController { get; private set; }
-    public UIViewController PresentedViewController { get; private set; }
-    public UIViewController PresentingViewController { get; private set; }
-    public virtual void LoadView() => View = new UIView(UIScreen.MainScreen.Bounds);
-    public virtual void AddChildViewController(UIViewController childController) => childController.ParentViewController = this;
+	public virtual void ViewWillDisappear(bool animated)
+	{
+	}
 
-    public virtual void ViewDidLoad()
-    {
-    }
+	public virtual void ViewDidLayoutSubviews()
+	{
+	}
 
-    public virtual void ViewWillAppear(bool animated)
-    {
-    }
+	public virtual void PresentViewController(UIViewController viewControllerToPresent, bool animated, Action completionHandler)
+	{
+		var name = viewControllerToPresent.GetType().Name;
+		if (PresentedViewController != null)
+		{
+			Console.WriteLine($"[iOS] warning: attempt to present {name} on {GetType().Name}, which is already presenting {PresentedViewController.GetType().Name}");
+			return;
+		}
 
-    public virtual void ViewWillDisappear(bool animated)
-    {
-    }
+		PresentedViewController = viewControllerToPresent;
+		viewControllerToPresent.PresentingViewController = this;
+		viewControllerToPresent.View.Frame = UIScreen.MainScreen.Bounds;
+		Console.WriteLine($"[iOS] presented {name}");
+		viewControllerToPresent.SetAppeared(true);
+		Complete(completionHandler);
+	}
 
-    public virtual void ViewDidLayoutSubviews()
-    {
-    }
+	// Dismisses what this controller presents or, called on the presented controller, itself.
+	public virtual void DismissViewController(bool animated, Action completionHandler)
+	{
+		var presenter = PresentedViewController != null ? this : PresentingViewController;
+		var dismissed = presenter?.PresentedViewController;
+		if (dismissed != null)
+		{
+			dismissed.PresentedViewController?.DismissViewController(false, null);
+			presenter.PresentedViewController = null;
+			dismissed.PresentingViewController = null;
+			dismissed.SetAppeared(false);
+			Console.WriteLine($"[iOS] dismissed {dismissed.GetType().Name}");
+		}
 
-    public virtual void PresentViewController(UIViewController viewControllerToPresent, bool animated, Action completionHandler)
-    {
-        var name = viewControllerToPresent.GetType().Name;
-        if (PresentedViewController != null)
-        {
-            Console.WriteLine($"[iOS] warning: attempt to present {name} on {GetType().Name}, which is already presenting {PresentedViewController.GetType().Name}");
-            return;
-        }
+		Complete(completionHandler);
+	}
 
-        PresentedViewController = viewControllerToPresent;
-        viewControllerToPresent.PresentingViewController = this;
-        viewControllerToPresent.View.Frame = UIScreen.MainScreen.Bounds;
-        Console.WriteLine($"[iOS] presented {name}");
-        viewControllerToPresent.SetAppeared(true);
-        if (completionHandler != null)
-        {
-            NSRunLoop.Main.Post(completionHandler);
-        }
-    }
+	static void Complete(Action completionHandler)
+	{
+		if (completionHandler != null)
+		{
+			NSRunLoop.Main.Post(completionHandler);
+		}
+	}
 
-    // Dismisses what this controller presents or, called on the presented controller, itself.
-    public virtual void DismissViewController(bool animated, Action completionHandler)
-    {
-        var presenter = PresentedViewController != null ? this : PresentingViewController;
-        var dismissed = presenter?.PresentedViewController;
-        if (dismissed != null)
-        {
-            dismissed.PresentedViewController?.DismissViewController(false, null);
-            presenter.PresentedViewController = null;
-            dismissed.PresentingViewController = null;
-            dismissed.SetAppeared(false);
-            Console.WriteLine($"[iOS] dismissed {dismissed.GetType().Name}");
-        }
+	internal void CloseThen(EventHandler raise)
+	{
+		DismissViewController(true, null);
+		raise?.Invoke(this, EventArgs.Empty);
+	}
 
-        if (completionHandler != null)
-        {
-            NSRunLoop.Main.Post(completionHandler);
-        }
-    }
-
-    internal void SetAppeared(bool appear)
-    {
-        if (_appeared != appear)
-        {
-            _appeared = appear;
-            if (appear)
-            {
-                ViewWillAppear(false);
-            }
-            else
-            {
-                ViewWillDisappear(false);
-            }
-        }
-    }
+	internal void SetAppeared(bool appear)
+	{
+		if (_appeared != appear)
+		{
+			_appeared = appear;
+			(appear ? (Action<bool>)ViewWillAppear : ViewWillDisappear)(false);
+		}
+	}
 }
 
-// An Xcode storyboard beside the app: controllers are elements with an id (and storyboardIdentifier, customClass).
+// Controllers are the elements with an id (and storyboardIdentifier, customClass).
 public class UIStoryboard : NSObject
 {
-    XDocument _document;
-    string _name;
+	XDocument _document;
+	string _name;
 
-    public static UIStoryboard FromName(string name, NSBundle storyboardBundleOrNil)
-    {
-        var path = Path.Combine(NSBundle.MainBundle.BundlePath, name + ".storyboard");
-        return File.Exists(path) ? new UIStoryboard { _name = name, _document = XDocument.Load(path) }
-            : throw new InvalidOperationException($"Could not find a storyboard named '{name}' in bundle {NSBundle.MainBundle.BundlePath}");
-    }
+	public static UIStoryboard FromName(string name, NSBundle storyboardBundleOrNil)
+	{
+		var path = Path.Combine(NSBundle.MainBundle.BundlePath, name + ".storyboard");
+		return File.Exists(path) ? new UIStoryboard { _name = name, _document = XDocument.Load(path) }
+			: throw new InvalidOperationException($"Could not find a storyboard named '{name}' in bundle {NSBundle.MainBundle.BundlePath}");
+	}
 
-    public UIViewController InstantiateInitialViewController()
-    {
-        var id = (string)_document.Root.Attribute("initialViewController");
-        var scene = _document.Descendants().FirstOrDefault(e => id != null && (string)e.Attribute("id") == id);
-        return scene == null ? null : Create(scene);
-    }
+	public UIViewController InstantiateInitialViewController()
+	{
+		var id = (string)_document.Root.Attribute("initialViewController");
+		var scene = _document.Descendants().FirstOrDefault(e => id != null && (string)e.Attribute("id") == id);
+		return scene == null ? null : Create(scene);
+	}
 
-    public UIViewController InstantiateViewController(string identifier) =>
-        Create(_document.Descendants().FirstOrDefault(e => (string)e.Attribute("storyboardIdentifier") == identifier)
-            ?? throw new InvalidOperationException($"Storyboard ({_name}) doesn't contain a view controller with identifier '{identifier}'"));
+	public UIViewController InstantiateViewController(string identifier) =>
+		Create(_document.Descendants().FirstOrDefault(e => (string)e.Attribute("storyboardIdentifier") == identifier)
+			?? throw new InvalidOperationException($"Storyboard ({_name}) doesn't contain a view controller with identifier '{identifier}'"));
 
-    // The customClass ([Register] name or class name), else the UIKit class the element names.
-    static UIViewController Create(XElement scene)
-    {
-        var customClass = (string)scene.Attribute("customClass");
-        var type = customClass == null ? null : AppAssemblies.FindRegistered(customClass, typeof(UIViewController));
-        if (customClass != null && type == null)
-        {
-            Console.WriteLine($"[iOS] Unknown class {customClass} in Interface Builder file.");
-        }
+	// The customClass ([Register] name or class name), else a plain UIViewController.
+	static UIViewController Create(XElement scene)
+	{
+		var customClass = (string)scene.Attribute("customClass");
+		var type = customClass == null ? null : AppAssemblies.FindRegistered(customClass, typeof(UIViewController));
+		if (customClass != null && type == null)
+		{
+			Console.WriteLine($"[iOS] Unknown class {customClass} in Interface Builder file.");
+		}
 
-        var element = scene.Name.LocalName;
-        type ??= typeof(UIViewController).Assembly.GetType("UIKit.UI" + char.ToUpperInvariant(element[0]) + element.Substring(1)) ?? typeof(UIViewController);
-        var handleCtor = type.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, new[] { typeof(IntPtr) }, null);
-        return (UIViewController)(handleCtor != null ? handleCtor.Invoke(new object[] { IntPtr.Zero }) : Activator.CreateInstance(type, true));
-    }
+		return (UIViewController)Activator.CreateInstance(type ?? typeof(UIViewController), true);
+	}
 }
 
 public class UISplitViewController : UIViewController
 {
-    public UISplitViewControllerDelegate Delegate { get; set; }
 }
 
 public class UISplitViewControllerDelegate : NSObject
 {
-    public virtual void WillHideViewController(UISplitViewController svc, UIViewController aViewController, UIBarButtonItem barButtonItem, UIPopoverController pc)
-    {
-    }
+	public virtual void WillHideViewController(UISplitViewController svc, UIViewController aViewController, UIBarButtonItem barButtonItem, UIPopoverController pc)
+	{
+	}
 }
 
-public class UIPopoverController(UIViewController viewController) : NSObject
+public class UIPopoverController : NSObject
 {
-    public UIViewController ContentViewController { get; } = viewController;
 }
 
 public class UIDocumentPickedEventArgs(NSUrl url) : EventArgs
 {
-    public NSUrl Url { get; } = url;
+	public NSUrl Url { get; } = url;
 }
 
 public class UIDocumentPickedAtUrlsEventArgs(NSUrl[] urls) : EventArgs
 {
-    public NSUrl[] Urls { get; } = urls;
+	public NSUrl[] Urls { get; } = urls;
 }
 
 public class UIDocumentMenuDocumentPickedEventArgs(UIDocumentPickerViewController documentPicker) : EventArgs
 {
-    public UIDocumentPickerViewController DocumentPicker { get; } = documentPicker;
+	public UIDocumentPickerViewController DocumentPicker { get; } = documentPicker;
 }
 
 public class UIDocumentPickerViewController(string[] allowedUTIs, UIDocumentPickerMode mode) : UIViewController
 {
-    // Stand-in: the document types asked for.
-    public string[] AllowedUTIs { get; } = allowedUTIs;
-    public UIDocumentPickerMode DocumentPickerMode { get; } = mode;
-    public event EventHandler<UIDocumentPickedEventArgs> DidPickDocument;
-    public event EventHandler<UIDocumentPickedAtUrlsEventArgs> DidPickDocumentAtUrls;
-    public event EventHandler WasCancelled;
+	public string[] AllowedUTIs { get; } = allowedUTIs;
+	public event EventHandler<UIDocumentPickedEventArgs> DidPickDocument;
+	public event EventHandler<UIDocumentPickedAtUrlsEventArgs> DidPickDocumentAtUrls;
+	public event EventHandler WasCancelled;
 
-    // Stand-in hook: the person picks documents; the picker closes, then DidPickDocumentAtUrls (all) and
-    // DidPickDocument (the first) are raised.
-    public void UserPicks(params NSUrl[] urls)
-    {
-        DismissViewController(true, null);
-        DidPickDocumentAtUrls?.Invoke(this, new UIDocumentPickedAtUrlsEventArgs(urls));
-        if (urls.Length > 0)
-        {
-            DidPickDocument?.Invoke(this, new UIDocumentPickedEventArgs(urls[0]));
-        }
-    }
+	// Stand-in hook: the person picks; the picker closes. As iOS 11+ does, the delegate hears of the URLs
+	// through DidPickDocumentAtUrls when it handles that, else of the first through DidPickDocument.
+	public void UserPicks(params NSUrl[] urls)
+	{
+		DismissViewController(true, null);
+		if (DidPickDocumentAtUrls != null)
+		{
+			DidPickDocumentAtUrls(this, new UIDocumentPickedAtUrlsEventArgs(urls));
+		}
+		else
+		{
+			DidPickDocument?.Invoke(this, new UIDocumentPickedEventArgs(urls[0]));
+		}
+	}
 
-    // Stand-in hook: the person cancels; it closes and WasCancelled is raised.
-    public void UserCancels()
-    {
-        DismissViewController(true, null);
-        WasCancelled?.Invoke(this, EventArgs.Empty);
-    }
+	// Stand-in hook: the person cancels; it closes and WasCancelled is raised.
+	public void UserCancels() => CloseThen(WasCancelled);
 }
 
 public class UIDocumentMenuViewController(string[] allowedUTIs, UIDocumentPickerMode mode) : UIViewController
 {
-    // Stand-in: the document types asked for.
-    public string[] AllowedUTIs { get; } = allowedUTIs;
-    public event EventHandler<UIDocumentMenuDocumentPickedEventArgs> DidPickDocumentPicker;
-    public event EventHandler WasCancelled;
+	public string[] AllowedUTIs { get; } = allowedUTIs;
+	public event EventHandler<UIDocumentMenuDocumentPickedEventArgs> DidPickDocumentPicker;
+	public event EventHandler WasCancelled;
 
-    // Stand-in hook: the person chooses the document browser; the menu closes and hands over a new picker (also returned).
-    public UIDocumentPickerViewController UserChoosesPicker()
-    {
-        var picker = new UIDocumentPickerViewController(AllowedUTIs, mode);
-        DismissViewController(true, null);
-        DidPickDocumentPicker?.Invoke(this, new UIDocumentMenuDocumentPickedEventArgs(picker));
-        return picker;
-    }
+	// Stand-in hook: the person chooses the document browser; the menu closes and hands over a new picker.
+	public UIDocumentPickerViewController UserChoosesPicker()
+	{
+		var picker = new UIDocumentPickerViewController(AllowedUTIs, mode);
+		DismissViewController(true, null);
+		DidPickDocumentPicker?.Invoke(this, new UIDocumentMenuDocumentPickedEventArgs(picker));
+		return picker;
+	}
 
-    // Stand-in hook: the person cancels; the menu closes and WasCancelled is raised.
-    public void UserCancels()
-    {
-        DismissViewController(true, null);
-        WasCancelled?.Invoke(this, EventArgs.Empty);
-    }
+	// Stand-in hook: the person cancels; it closes and WasCancelled is raised.
+	public void UserCancels() => CloseThen(WasCancelled);
 }

@@ -1,5 +1,4 @@
-// Stand-in for Xamarin.Forms' iOS platform (Xamarin.Forms.Platform.iOS): Platform.CreateRenderer, the renderer base
-// classes, ExportRenderer and FormsApplicationDelegate, over the UIKit stand-in.
+// Stand-in for Xamarin.Forms' iOS platform: Platform.CreateRenderer, renderer bases, FormsApplicationDelegate.
 using System;
 using System.ComponentModel;
 using System.Linq;
@@ -18,15 +17,15 @@ public sealed class ExportRendererAttribute(Type handler, Type target) : Handler
 
 public interface IVisualElementRenderer : IRegisterable
 {
-    VisualElement Element { get; }
-    UIView NativeView { get; }
-    void SetElement(VisualElement element);
+	VisualElement Element { get; }
+	UIView NativeView { get; }
+	void SetElement(VisualElement element);
 }
 
 public class ElementChangedEventArgs<TElement>(TElement oldElement, TElement newElement) : EventArgs where TElement : Element
 {
-    public TElement OldElement { get; } = oldElement;
-    public TElement NewElement { get; } = newElement;
+	public TElement OldElement { get; } = oldElement;
+	public TElement NewElement { get; } = newElement;
 }
 
 public class VisualElementChangedEventArgs(VisualElement oldElement, VisualElement newElement) : ElementChangedEventArgs<VisualElement>(oldElement, newElement)
@@ -35,217 +34,209 @@ public class VisualElementChangedEventArgs(VisualElement oldElement, VisualEleme
 
 public static class ColorExtensions
 {
-    public static UIColor ToUIColor(this Color color) => new UIColor((nfloat)color.R, (nfloat)color.G, (nfloat)color.B, (nfloat)color.A);
-    public static CGColor ToCGColor(this Color color) => color.ToUIColor().CGColor;
+	public static UIColor ToUIColor(this Color color) => new UIColor((nfloat)color.R, (nfloat)color.G, (nfloat)color.B, (nfloat)color.A);
+	public static CGColor ToCGColor(this Color color) => color.ToUIColor().CGColor;
 }
 
 public static class Platform
 {
-    static readonly ConditionalWeakTable<VisualElement, IVisualElementRenderer> Renderers = new();
+	static readonly ConditionalWeakTable<VisualElement, IVisualElementRenderer> Renderers = new();
 
-    // The renderer registered for the element's type (or nearest base type) gets the element; then ViewInitialized.
-    public static IVisualElementRenderer CreateRenderer(VisualElement element)
-    {
-        var type = Registrar.Registered.GetHandlerType(element.GetType());
-        var renderer = type != null ? (IVisualElementRenderer)Activator.CreateInstance(type) : new DefaultRenderer();
-        Renderers.AddOrUpdate(element, renderer);
-        renderer.SetElement(element);
-        Forms.SendViewInitialized(element, renderer.NativeView);
-        return renderer;
-    }
+	// The renderer registered for the element's type gets the element; then ViewInitialized.
+	public static IVisualElementRenderer CreateRenderer(VisualElement element)
+	{
+		var type = Registrar.Registered.GetHandlerType(element.GetType());
+		var renderer = type != null ? (IVisualElementRenderer)Activator.CreateInstance(type) : new DefaultRenderer();
+		Renderers.AddOrUpdate(element, renderer);
+		renderer.SetElement(element);
+		Forms.SendViewInitialized(element, renderer.NativeView);
+		return renderer;
+	}
 
-    public static IVisualElementRenderer GetRenderer(VisualElement element) => Renderers.TryGetValue(element, out var renderer) ? renderer : null;
+	public static IVisualElementRenderer GetRenderer(VisualElement element) => Renderers.TryGetValue(element, out var renderer) ? renderer : null;
 }
 
-// A UIView for the element; the element's children get renderers whose views become its subviews.
+// A UIView for the element, with its children's renderers as subviews.
 public class VisualElementRenderer<TElement> : UIView, IVisualElementRenderer where TElement : VisualElement
 {
-    public TElement Element { get; private set; }
-    VisualElement IVisualElementRenderer.Element => Element;
-    public virtual UIView NativeView => this;
-    void IVisualElementRenderer.SetElement(VisualElement element) => SetElement((TElement)element);
+	public TElement Element { get; private set; }
+	VisualElement IVisualElementRenderer.Element => Element;
+	public virtual UIView NativeView => this;
+	void IVisualElementRenderer.SetElement(VisualElement element) => SetElement((TElement)element);
 
-    public void SetElement(TElement element)
-    {
-        var old = Element;
-        if (old != null)
-        {
-            old.PropertyChanged -= OnElementPropertyChanged;
-            old.FocusChangeRequested -= OnFocusChangeRequested;
-        }
+	public void SetElement(TElement element)
+	{
+		var old = Element;
+		if (old != null)
+		{
+			old.PropertyChanged -= OnElementPropertyChanged;
+			old.FocusChangeRequested -= OnFocusChangeRequested;
+		}
 
-        Element = element;
-        element.PropertyChanged += OnElementPropertyChanged;
-        element.FocusChangeRequested += OnFocusChangeRequested;
-        OnElementChanged(new ElementChangedEventArgs<TElement>(old, element));
-        foreach (var child in ((IElementController)element).LogicalChildren.OfType<VisualElement>())
-        {
-            AddSubview(Platform.CreateRenderer(child).NativeView);
-        }
-    }
+		Element = element;
+		element.PropertyChanged += OnElementPropertyChanged;
+		element.FocusChangeRequested += OnFocusChangeRequested;
+		OnElementChanged(new ElementChangedEventArgs<TElement>(old, element));
+		foreach (var child in ((IElementController)element).LogicalChildren.OfType<VisualElement>())
+		{
+			AddSubview(Platform.CreateRenderer(child).NativeView);
+		}
+	}
 
-    protected virtual void OnElementChanged(ElementChangedEventArgs<TElement> e)
-    {
-        SetBackgroundColor(Element.BackgroundColor);
-        UpdateFrame();
-    }
+	protected virtual void OnElementChanged(ElementChangedEventArgs<TElement> e)
+	{
+		SetBackgroundColor(Element.BackgroundColor);
+		UpdateFrame();
+	}
 
-    protected virtual void OnElementPropertyChanged(object sender, PropertyChangedEventArgs e)
-    {
-        if (e.PropertyName == VisualElement.BackgroundColorProperty.PropertyName)
-        {
-            SetBackgroundColor(Element.BackgroundColor);
-        }
-        else if (e.PropertyName == VisualElement.WidthProperty.PropertyName || e.PropertyName == VisualElement.HeightProperty.PropertyName)
-        {
-            UpdateFrame();
-        }
-    }
+	protected virtual void OnElementPropertyChanged(object sender, PropertyChangedEventArgs e)
+	{
+		if (e.PropertyName == VisualElement.BackgroundColorProperty.PropertyName)
+		{
+			SetBackgroundColor(Element.BackgroundColor);
+		}
+		else if (e.PropertyName == VisualElement.WidthProperty.PropertyName || e.PropertyName == VisualElement.HeightProperty.PropertyName)
+		{
+			UpdateFrame();
+		}
+	}
 
-    protected virtual void SetBackgroundColor(Color color) => BackgroundColor = color == Color.Default ? null : color.ToUIColor();
+	protected virtual void SetBackgroundColor(Color color) => BackgroundColor = color == Color.Default ? null : color.ToUIColor();
 
-    // The native view's first-responder state is the element's focus.
-    protected void SetFocused(bool focused) => ((IElementController)Element).SetValueFromRenderer(VisualElement.IsFocusedPropertyKey, focused);
+	protected void SetFocused(bool focused) => ((IElementController)Element).SetValueFromRenderer(VisualElement.IsFocusedPropertyKey, focused);
 
-    void UpdateFrame()
-    {
-        if (Element.Width >= 0 && Element.Height >= 0)
-        {
-            Frame = new CGRect(Element.X, Element.Y, Element.Width, Element.Height);
-        }
-    }
+	void UpdateFrame()
+	{
+		if (Element.Width >= 0 && Element.Height >= 0)
+		{
+			Frame = new CGRect(Element.X, Element.Y, Element.Width, Element.Height);
+		}
+	}
 
-    // Element.Focus()/Unfocus(): the native view becomes (or resigns) first responder.
-    void OnFocusChangeRequested(object sender, VisualElement.FocusRequestArgs e)
-    {
-        e.Result = e.Focus ? NativeView.BecomeFirstResponder() : NativeView.ResignFirstResponder();
-        if (e.Result)
-        {
-            SetFocused(e.Focus);
-        }
-    }
+	// Element.Focus()/Unfocus() make the native view first responder or resign.
+	void OnFocusChangeRequested(object sender, VisualElement.FocusRequestArgs e)
+	{
+		e.Result = e.Focus ? NativeView.BecomeFirstResponder() : NativeView.ResignFirstResponder();
+		if (e.Result)
+		{
+			SetFocused(e.Focus);
+		}
+	}
 }
 
 public class DefaultRenderer : VisualElementRenderer<VisualElement>
 {
 }
 
-// Hosts a native control (Control, then NativeView); CreateNativeControl makes it for the first element.
+// Hosts a native control (Control), made by CreateNativeControl for the first element.
 public class ViewRenderer<TView, TNativeView> : VisualElementRenderer<TView> where TView : View where TNativeView : UIView
 {
-    public TNativeView Control { get; private set; }
-    public override UIView NativeView => Control ?? (UIView)this;
-    protected virtual TNativeView CreateNativeControl() => null;
+	public TNativeView Control { get; private set; }
+	public override UIView NativeView => Control ?? (UIView)this;
+	protected virtual TNativeView CreateNativeControl() => null;
 
-    // Copies the element's state for the property named (all of it for null) to the control.
-    internal virtual void Update(string propertyName)
-    {
-    }
+	// Copies the element's state for the property (null: all) to the control.
+	internal virtual void Update(string propertyName)
+	{
+	}
 
-    protected void SetNativeControl(TNativeView uiview)
-    {
-        Control = uiview;
-        uiview.Frame = Bounds;
-        AddSubview(uiview);
-        SetBackgroundColor(Element.BackgroundColor);
-    }
+	protected void SetNativeControl(TNativeView uiview)
+	{
+		Control = uiview;
+		uiview.Frame = Bounds;
+		AddSubview(uiview);
+		SetBackgroundColor(Element.BackgroundColor);
+	}
 
-    protected override void OnElementChanged(ElementChangedEventArgs<TView> e)
-    {
-        base.OnElementChanged(e);
-        if (Control == null && CreateNativeControl() is TNativeView control)
-        {
-            SetNativeControl(control);
-        }
+	protected override void OnElementChanged(ElementChangedEventArgs<TView> e)
+	{
+		base.OnElementChanged(e);
+		if (Control == null && CreateNativeControl() is TNativeView control)
+		{
+			SetNativeControl(control);
+		}
 
-        if (Control != null)
-        {
-            Update(null);
-        }
-    }
+		if (Control != null)
+		{
+			Update(null);
+		}
+	}
 
-    protected override void OnElementPropertyChanged(object sender, PropertyChangedEventArgs e)
-    {
-        base.OnElementPropertyChanged(sender, e);
-        if (Control != null)
-        {
-            Update(e.PropertyName);
-        }
-    }
+	protected override void OnElementPropertyChanged(object sender, PropertyChangedEventArgs e)
+	{
+		base.OnElementPropertyChanged(sender, e);
+		if (Control != null)
+		{
+			Update(e.PropertyName);
+		}
+	}
 
-    protected override void SetBackgroundColor(Color color)
-    {
-        if (Control != null)
-        {
-            Control.BackgroundColor = color == Color.Default ? null : color.ToUIColor();
-        }
-    }
+	protected override void SetBackgroundColor(Color color)
+	{
+		if (Control != null)
+		{
+			Control.BackgroundColor = color == Color.Default ? null : color.ToUIColor();
+		}
+	}
 
-    public override void LayoutSubviews()
-    {
-        if (Control != null)
-        {
-            Control.Frame = Bounds;
-        }
-    }
+	public override void LayoutSubviews()
+	{
+		if (Control != null)
+		{
+			Control.Frame = Bounds;
+		}
+	}
 }
 
-// Puts the application's main page in the window and passes the app's life cycle on to Forms.
+// Puts the main page in the window and passes the life cycle on to Forms.
 public class FormsApplicationDelegate : UIApplicationDelegate
 {
-    Application _application;
-    UIWindow _window;
+	Application _application;
 
-    public override UIWindow Window
-    {
-        get => _window;
-        set => _window = value;
-    }
+	protected void LoadApplication(Application application)
+	{
+		if (_application != null)
+		{
+			_application.PropertyChanged -= OnApplicationPropertyChanged;
+		}
 
-    protected void LoadApplication(Application application)
-    {
-        if (_application != null)
-        {
-            _application.PropertyChanged -= OnApplicationPropertyChanged;
-        }
+		_application = application ?? throw new ArgumentNullException(nameof(application));
+		Application.Current = application;
+		application.PropertyChanged += OnApplicationPropertyChanged;
+	}
 
-        _application = application ?? throw new ArgumentNullException(nameof(application));
-        Application.Current = application;
-        application.PropertyChanged += OnApplicationPropertyChanged;
-    }
+	public override bool FinishedLaunching(UIApplication uiApplication, NSDictionary launchOptions)
+	{
+		if (_application == null)
+		{
+			throw new InvalidOperationException("You MUST invoke LoadApplication () before calling base.FinishedLaunching ()");
+		}
 
-    public override bool FinishedLaunching(UIApplication uiApplication, NSDictionary launchOptions)
-    {
-        if (_application == null)
-        {
-            throw new InvalidOperationException("You MUST invoke LoadApplication () before calling base.FinishedLaunching ()");
-        }
+		base.Window ??= new UIWindow();
+		SetMainPage();
+		base.Window.MakeKeyAndVisible();
+		_application.SendStart();
+		return true;
+	}
 
-        _window ??= new UIWindow();
-        SetMainPage();
-        _window.MakeKeyAndVisible();
-        _application.SendStart();
-        return true;
-    }
+	public override void DidEnterBackground(UIApplication uiApplication) => _application?.SendSleep();
 
-    public override void DidEnterBackground(UIApplication uiApplication) => _application?.SendSleep();
+	void OnApplicationPropertyChanged(object sender, PropertyChangedEventArgs e)
+	{
+		if (e.PropertyName == nameof(Application.MainPage) && base.Window != null)
+		{
+			SetMainPage();
+		}
+	}
 
-    void OnApplicationPropertyChanged(object sender, PropertyChangedEventArgs e)
-    {
-        if (e.PropertyName == nameof(Application.MainPage) && _window != null)
-        {
-            SetMainPage();
-        }
-    }
-
-    void SetMainPage()
-    {
-        var page = _application.MainPage;
-        if (page != null)
-        {
-            _window.RootViewController = new UIViewController { View = Platform.CreateRenderer(page).NativeView, Title = page.Title };
-        }
-    }
+	void SetMainPage()
+	{
+		var page = _application.MainPage;
+		if (page != null)
+		{
+			base.Window.RootViewController = new UIViewController { View = Platform.CreateRenderer(page).NativeView };
+		}
+	}
 }
 
 // Only the type is used (a `using static` in the app).

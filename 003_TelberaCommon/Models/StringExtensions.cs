@@ -15,10 +15,6 @@ namespace Telbera.Common.Models
         public static string AESDecrypt(this string cipherText, string key)
         {
             var data = Convert.FromBase64String(cipherText);
-            if (data.Length < IvLength)
-            {
-                throw new CryptographicException("The cipher text is shorter than its IV.");
-            }
 
             using (var aes = Aes.Create())
             {

@@ -15,7 +15,7 @@ namespace Telbera.MobileAction.iOS.DependencyService
 
         public string GetPath(string name)
         {
-            var path = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), name);
+            var path = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData, Environment.SpecialFolderOption.Create), name);
             Directory.CreateDirectory(path);
             return path;
         }

@@ -1,0 +1,136 @@
+using System.IO;
+using System.Linq;
+using System.Text.RegularExpressions;
+using Telbera.Cloud.Apps.Providers;
+using Telbera.CloudSync.Common.CloudPersistence;
+using Telbera.MobileAction;
+using Telbera.MobileAction.ContentPages;
+using Telbera.MobileAction.DependencyService;
+using Telbera.MobileAction.LocalData.FileSystem;
+using Telbera.MobileAction.iOS;
+using UIKit;
+using Xamarin.Essentials;
+using Xunit;
+
+namespace Telbera.Tests;
+
+public class PushTests
+{
+    readonly UIApplication _application = UIApplication.SharedApplication;
+
+    static INotificationService NotificationService => Xamarin.Forms.DependencyService.Get<INotificationService>();
+
+    [Fact]
+    public void TheDeviceInstallationReachesTheCloud()
+    {
+        using var cloud = new Cloud();
+        AppHost.Launch(cloud.Uri);
+        var installation = Xamarin.Forms.DependencyService.Get<IDeviceInstallationService>();
+        string Stored() => Path.Combine(cloud.Folder, "installations", installation.Token ?? "none");
+
+        TestHost.RunUntil(() => File.Exists(Stored()));
+
+        Assert.Contains("\"platform\":\"apns\"", File.ReadAllText(Stored()));
+    }
+
+    [Fact]
+    public void AnEncryptedPushActionReachesTheNotificationService()
+    {
+        var appDelegate = AppHost.Launch();
+        var data = AppHost.Encrypt("{\"Title\":\"Plan\",\"Message\":\"Read Notification\"}", AppHost.PushKey);
+        App.NotificationRequest = false;
+
+        var printed = TestHost.Printed(() => appDelegate.ReceivedRemoteNotification(_application, AppHost.Dict("data", data)));
+
+        Assert.True(App.NotificationRequest);
+        Assert.Contains("local notification scheduled: title=Plan, body=Read Notification", printed);
+    }
+
+    [Fact]
+    public void APushWithoutGoodDataChangesNothingAndABadOneIsLogged()
+    {
+        var appDelegate = AppHost.Launch();
+
+        var withoutData = TestHost.Printed(() => appDelegate.ReceivedRemoteNotification(_application, AppHost.Dict("aps", AppHost.Dict())));
+        var badData = TestHost.Printed(() => appDelegate.ReceivedRemoteNotification(_application, AppHost.Dict("data", "not encrypted")));
+
+        Assert.Equal("", withoutData);
+        Assert.Contains("[Error]", badData);
+        Assert.DoesNotContain("scheduled", badData);
+    }
+
+    [Fact]
+    public void ALoggedInRemoteNotificationWaitsForTheDataThenAnnouncesIt()
+    {
+        var appDelegate = AppHost.Launch();
+        ProvidersManager.Instance.AddSettingAsync(Constants.ADFSUser, "anna").Wait();
+        Preferences.Set(Constants.IsAllDataLoaded, "False");
+        var alert = AppHost.Dict("title", "Plan", "body", "Updated");
+
+        appDelegate.DidReceiveRemoteNotification(_application, AppHost.Dict("aps", AppHost.Dict("alert", alert, "content-available", 1)), result => { });
+        TestHost.Run(1);
+        Assert.Equal("push", Preferences.Get(Constants.CommandType, ""));
+        Preferences.Set(Constants.IsAllDataLoaded, "True");
+        var printed = TestHost.Printed(() => { }, 1);
+
+        Assert.Contains("scheduled: title=MobileAction Loaded, body=New data has been loaded", printed);
+        Assert.Equal("", Preferences.Get(Constants.CommandType, null));
+        Assert.True(Preferences.Get(Constants.IsRunEventTrigger, false));
+    }
+
+    [Fact]
+    public void ALoggedOutRemoteNotificationWithoutAlertWaitsTenSecondsAndKeepsTheCommand()
+    {
+        var appDelegate = AppHost.Launch();
+        ProvidersManager.Instance.OfflineCloudPortableSignout();
+
+        appDelegate.DidReceiveRemoteNotification(_application, AppHost.Dict("aps", AppHost.Dict("content-available", 1)), result => { });
+        TestHost.Run(9);
+        Assert.False(Preferences.Get(Constants.IsRunEventTrigger, true));
+        var printed = TestHost.Printed(() => { }, 1.5);
+
+        Assert.True(Preferences.Get(Constants.IsRunEventTrigger, false));
+        Assert.Equal("push", Preferences.Get(Constants.CommandType, ""));
+        Assert.DoesNotContain("scheduled", printed);
+    }
+
+    [Theory]
+    [InlineData("AppServiceMobileAction", "Plans")]
+    [InlineData("AppServiceOther", "Home")]
+    public void ANotificationOpensItsPageOnlyForThisAppAndAlwaysSetsBadgeAndSound(string appName, string pageShown)
+    {
+        AppHost.Launch();
+        var message = "{\"AppName\":\"" + appName + "\",\"Notification\":[{\"PageName\":\"Plans\",\"OpenPage\":true}]}";
+
+        var printed = TestHost.Printed(() => NotificationService.ReceiveNotification("Plan", message, null));
+
+        Assert.Equal(pageShown, ((MasterPage)App.Current.MainPage).PageName);
+        var badge = int.Parse(Regex.Match(printed, @"\[iOS\] badge: (\d+)").Groups[1].Value);
+        Assert.Contains($"badge={badge + 1}, sound=UILocalNotificationDefaultSoundName", printed);
+    }
+
+    [Fact]
+    public void AnOpenDocumentNotificationDownloadsTracksAndOpensNewFilesOnce()
+    {
+        using var cloud = new Cloud();
+        AppHost.Launch(cloud.Uri);
+        cloud.Put("files/report.txt", "quarterly");
+        var blobKey = AppHost.Encrypt("{\"FileFullName\":\"report.txt\"}", CryptoEngine.Key);
+        cloud.Put("documents/D7", "{\"DocumentNumber\":\"D7\",\"Files\":[{\"BlobKey\":\"" + blobKey + "\",\"Url\":\"" + cloud.Uri + "files/report.txt\"}]}");
+        var message = "{\"AppName\":\"AppServiceMobileAction\",\"Notification\":[{\"OpenDocument\":true,\"DocumentParameters\":[{\"DocumentNumber\":\"D7\"}]}]}";
+        var downloaded = Path.Combine(Xamarin.Forms.DependencyService.Get<IPathManager>().GetPath(IPathManager.DataFilesPath), "report.txt");
+        var modals = App.Current.MainPage.Navigation.ModalStack;
+
+        NotificationService.ReceiveNotification("Document", message, null);
+        TestHost.RunUntil(() => App.Current.MainPage.Navigation.ModalStack.Count > modals.Count);
+
+        Assert.Equal("quarterly", File.ReadAllText(downloaded));
+        Assert.Single(new AzureFileOrganiser("D7").OpenAzureFileJson.TrackedDocuments);
+        var page = (ViewFileDocument)App.Current.MainPage.Navigation.ModalStack.Last();
+        Assert.Equal(downloaded, ((ViewFileViewModel)page.BindingContext).File);
+        File.Delete(downloaded);
+        NotificationService.ReceiveNotification("Document", message, null);
+        TestHost.Run(1);
+        Assert.False(File.Exists(downloaded));
+    }
+}
