@@ -14,19 +14,19 @@ using Xunit;
 
 namespace Telbera.Tests;
 
-public class PushTests
+public class PushTests : System.IDisposable
 {
     readonly UIApplication _application = UIApplication.SharedApplication;
+    readonly Cloud _cloud = new Cloud();
 
     static INotificationService NotificationService => Xamarin.Forms.DependencyService.Get<INotificationService>();
 
     [Fact]
     public void TheDeviceInstallationReachesTheCloud()
     {
-        using var cloud = new Cloud();
-        AppHost.Launch(cloud.Uri);
+        AppHost.Launch(_cloud.Uri);
         var installation = Xamarin.Forms.DependencyService.Get<IDeviceInstallationService>();
-        string Stored() => Path.Combine(cloud.Folder, "installations", installation.Token ?? "none");
+        string Stored() => Path.Combine(_cloud.Folder, "installations", installation.Token ?? "none");
 
         TestHost.RunUntil(() => File.Exists(Stored()));
 
@@ -36,7 +36,7 @@ public class PushTests
     [Fact]
     public void AnEncryptedPushActionReachesTheNotificationService()
     {
-        var appDelegate = AppHost.Launch();
+        var appDelegate = AppHost.Launch(_cloud.Uri);
         var data = AppHost.Encrypt("{\"Title\":\"Plan\",\"Message\":\"Read Notification\"}", AppHost.PushKey);
         App.NotificationRequest = false;
 
@@ -49,7 +49,7 @@ public class PushTests
     [Fact]
     public void APushWithoutGoodDataChangesNothingAndABadOneIsLogged()
     {
-        var appDelegate = AppHost.Launch();
+        var appDelegate = AppHost.Launch(_cloud.Uri);
 
         var withoutData = TestHost.Printed(() => appDelegate.ReceivedRemoteNotification(_application, AppHost.Dict("aps", AppHost.Dict())));
         var badData = TestHost.Printed(() => appDelegate.ReceivedRemoteNotification(_application, AppHost.Dict("data", "not encrypted")));
@@ -62,7 +62,7 @@ public class PushTests
     [Fact]
     public void ALoggedInRemoteNotificationWaitsForTheDataThenAnnouncesIt()
     {
-        var appDelegate = AppHost.Launch();
+        var appDelegate = AppHost.Launch(_cloud.Uri);
         ProvidersManager.Instance.AddSettingAsync(Constants.ADFSUser, "anna").Wait();
         Preferences.Set(Constants.IsAllDataLoaded, "False");
         var alert = AppHost.Dict("title", "Plan", "body", "Updated");
@@ -81,7 +81,7 @@ public class PushTests
     [Fact]
     public void ALoggedOutRemoteNotificationWithoutAlertWaitsTenSecondsAndKeepsTheCommand()
     {
-        var appDelegate = AppHost.Launch();
+        var appDelegate = AppHost.Launch(_cloud.Uri);
         ProvidersManager.Instance.OfflineCloudPortableSignout();
 
         appDelegate.DidReceiveRemoteNotification(_application, AppHost.Dict("aps", AppHost.Dict("content-available", 1)), result => { });
@@ -99,7 +99,7 @@ public class PushTests
     [InlineData("AppServiceOther", "Home")]
     public void ANotificationOpensItsPageOnlyForThisAppAndAlwaysSetsBadgeAndSound(string appName, string pageShown)
     {
-        AppHost.Launch();
+        AppHost.Launch(_cloud.Uri);
         var message = "{\"AppName\":\"" + appName + "\",\"Notification\":[{\"PageName\":\"Plans\",\"OpenPage\":true}]}";
 
         var printed = TestHost.Printed(() => NotificationService.ReceiveNotification("Plan", message, null));
@@ -112,11 +112,10 @@ public class PushTests
     [Fact]
     public void AnOpenDocumentNotificationDownloadsTracksAndOpensNewFilesOnce()
     {
-        using var cloud = new Cloud();
-        AppHost.Launch(cloud.Uri);
-        cloud.Put("files/report.txt", "quarterly");
+        AppHost.Launch(_cloud.Uri);
+        _cloud.Put("files/report.txt", "quarterly");
         var blobKey = AppHost.Encrypt("{\"FileFullName\":\"report.txt\"}", CryptoEngine.Key);
-        cloud.Put("documents/D7", "{\"DocumentNumber\":\"D7\",\"Files\":[{\"BlobKey\":\"" + blobKey + "\",\"Url\":\"" + cloud.Uri + "files/report.txt\"}]}");
+        _cloud.Put("documents/D7", "{\"DocumentNumber\":\"D7\",\"Files\":[{\"BlobKey\":\"" + blobKey + "\",\"Url\":\"" + _cloud.Uri + "files/report.txt\"}]}");
         var message = "{\"AppName\":\"AppServiceMobileAction\",\"Notification\":[{\"OpenDocument\":true,\"DocumentParameters\":[{\"DocumentNumber\":\"D7\"}]}]}";
         var downloaded = Path.Combine(Xamarin.Forms.DependencyService.Get<IPathManager>().GetPath(IPathManager.DataFilesPath), "report.txt");
         var modals = App.Current.MainPage.Navigation.ModalStack;
@@ -132,5 +131,10 @@ public class PushTests
         NotificationService.ReceiveNotification("Document", message, null);
         TestHost.Run(1);
         Assert.False(File.Exists(downloaded));
+    }
+
+    public void Dispose()
+    {
+        _cloud.Dispose();
     }
 }
