@@ -32,6 +32,7 @@ public class UIApplication : NSObject
 	nint _badge;
 	UIWindow _keyWindow;
 	bool _inBackground;
+	readonly NSData _deviceToken = NSData.FromArray(RandomNumberGenerator.GetBytes(32));
 
 	public static UIApplication SharedApplication { get; } = new UIApplication();
 	public UIApplicationDelegate Delegate { get; set; }
@@ -65,12 +66,8 @@ public class UIApplication : NSObject
 		return true;
 	}
 
-	// APNs answers on the run loop with a device token of 32 random bytes.
-	public void RegisterForRemoteNotifications()
-	{
-		var token = NSData.FromArray(RandomNumberGenerator.GetBytes(32));
-		NSRunLoop.Main.Post(() => Delegate?.RegisteredForRemoteNotifications(this, token));
-	}
+	// APNs answers each call on the run loop with the app's one device token: 32 random bytes, made once.
+	public void RegisterForRemoteNotifications() => NSRunLoop.Main.Post(() => Delegate?.RegisteredForRemoteNotifications(this, _deviceToken));
 
 	public void RegisterUserNotificationSettings(UIUserNotificationSettings notificationSettings) =>
 		Console.WriteLine($"[iOS] authorization asked: {notificationSettings.Types}");

@@ -31,6 +31,7 @@ public class UIViewController : NSObject
 		}
 	}
 
+	public string Title { get; set; }
 	public UIViewController ParentViewController { get; private set; }
 	public UIViewController PresentedViewController { get; private set; }
 	public UIViewController PresentingViewController { get; private set; }
@@ -50,7 +51,7 @@ public class UIViewController : NSObject
 
 	public virtual void PresentViewController(UIViewController viewControllerToPresent, bool animated, Action completionHandler)
 	{
-		var name = viewControllerToPresent.GetType().Name;
+		var name = viewControllerToPresent.Title ?? viewControllerToPresent.GetType().Name;
 		if (PresentedViewController != null)
 		{
 			Console.WriteLine($"[iOS] warning: attempt to present {name} on {GetType().Name}, which is already presenting {PresentedViewController.GetType().Name}");

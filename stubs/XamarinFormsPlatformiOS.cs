@@ -188,7 +188,7 @@ public class ViewRenderer<TView, TNativeView> : VisualElementRenderer<TView> whe
 	}
 }
 
-// Puts the main page in the window and passes the life cycle on to Forms.
+// Puts the main page in the window, presents modal pages and passes the life cycle on to Forms.
 public class FormsApplicationDelegate : UIApplicationDelegate
 {
 	Application _application;
@@ -198,11 +198,13 @@ public class FormsApplicationDelegate : UIApplicationDelegate
 		if (_application != null)
 		{
 			_application.PropertyChanged -= OnApplicationPropertyChanged;
+			_application.ModalPushed -= OnModalPushed;
 		}
 
 		_application = application ?? throw new ArgumentNullException(nameof(application));
 		Application.Current = application;
 		application.PropertyChanged += OnApplicationPropertyChanged;
+		application.ModalPushed += OnModalPushed;
 	}
 
 	public override bool FinishedLaunching(UIApplication uiApplication, NSDictionary launchOptions)
@@ -235,7 +237,20 @@ public class FormsApplicationDelegate : UIApplicationDelegate
 		if (page != null)
 		{
 			base.Window.RootViewController = new UIViewController { View = Platform.CreateRenderer(page).NativeView };
+			Console.WriteLine($"[iOS] showing {page.Title}");
 		}
+	}
+
+	// Over the top view controller; the page stays in the navigation's ModalStack.
+	void OnModalPushed(object sender, ModalPushedEventArgs e)
+	{
+		var top = base.Window.RootViewController;
+		while (top.PresentedViewController != null)
+		{
+			top = top.PresentedViewController;
+		}
+
+		top.PresentViewController(new UIViewController { Title = e.Modal.Title, View = Platform.CreateRenderer(e.Modal).NativeView }, true, null);
 	}
 }
 

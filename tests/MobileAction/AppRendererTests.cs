@@ -77,11 +77,14 @@ public class AppRendererTests
         var itemRenderer = (UIView)Platform.CreateRenderer(item);
         var buttonRenderer = (ButtonRenderer)Platform.CreateRenderer(button);
         buttonRenderer.Draw(new CGRect(0, 0, 100, 40));
+        item.Layout(new Rectangle(0, 0, 280, 52));
+        button.Layout(new Rectangle(0, 0, 280, 52));
 
         foreach (var view in new[] { itemRenderer, buttonRenderer })
         {
             var gradient = view.Layer.Sublayers.OfType<CAGradientLayer>().Single(layer => layer.Colors?.Length == 2);
             Assert.Equal(new[] { Color.Red.ToCGColor(), Color.Blue.ToCGColor() }, gradient.Colors);
+            Assert.Equal(new CGRect(0, 0, 280, 52), gradient.Frame);
         }
 
         Assert.Equal(UIColor.Black, buttonRenderer.Control.TitleColor(UIControlState.Normal));

@@ -38,10 +38,10 @@ public class FileServiceTests
     public void OpenShowsTheFileInAModalPage(bool openItself)
     {
         App.File = openItself;
-        _fileService.Open("/files/report.pdf");
-        TestHost.Run();
+        var printed = TestHost.Printed(() => _fileService.Open("/files/report.pdf"));
         App.File = false;
 
+        Assert.Contains("[iOS] presented report.pdf", printed);
         var page = Assert.IsType<ViewFileDocument>(App.Current.MainPage.Navigation.ModalStack[0]);
         Assert.Equal("/files/report.pdf", ((ViewFileViewModel)page.BindingContext).File);
     }

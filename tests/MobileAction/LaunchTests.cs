@@ -29,6 +29,7 @@ public class LaunchTests
         var printed = TestHost.Printed(() => UIApplication.Main(new string[0], null, "AppDelegate"), 0);
 
         Assert.IsType<MasterPage>(App.Current.MainPage);
+        Assert.Contains("[iOS] showing Home", printed);
         Assert.IsType<NotificationReceiver>(UNUserNotificationCenter.Current.Delegate);
         Assert.Contains("[iOS] authorization asked: Badge, Sound, Alert", printed);
         Assert.Matches("^[0-9a-f]{64}$", Xamarin.Forms.DependencyService.Get<IDeviceInstallationService>().Token);

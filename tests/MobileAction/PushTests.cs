@@ -29,8 +29,10 @@ public class PushTests : System.IDisposable
         string Stored() => Path.Combine(_cloud.Folder, "installations", installation.Token ?? "none");
 
         TestHost.RunUntil(() => File.Exists(Stored()));
+        TestHost.Run(1);
 
         Assert.Contains("\"platform\":\"apns\"", File.ReadAllText(Stored()));
+        Assert.Single(Directory.GetFiles(Path.GetDirectoryName(Stored())));
     }
 
     [Fact]
@@ -105,6 +107,7 @@ public class PushTests : System.IDisposable
         var printed = TestHost.Printed(() => NotificationService.ReceiveNotification("Plan", message, null));
 
         Assert.Equal(pageShown, ((MasterPage)App.Current.MainPage).PageName);
+        Assert.Equal(pageShown == "Plans", printed.Contains("[iOS] showing Plans"));
         var badge = int.Parse(Regex.Match(printed, @"\[iOS\] badge: (\d+)").Groups[1].Value);
         Assert.Contains($"badge={badge + 1}, sound=UILocalNotificationDefaultSoundName", printed);
     }

@@ -8,7 +8,8 @@ namespace Telbera.MobileAction.iOS.Renderers
     public static class GradientExtensions
     {
         /// <summary>
-        /// Puts the element's FormsGradient colours on a gradient layer behind the renderer's view.
+        /// Puts the element's FormsGradient colours on a gradient layer behind the renderer's view,
+        /// its frame following the element's size.
         /// </summary>
         public static void SetupGradient<TElement>(this VisualElementRenderer<TElement> renderer) where TElement : VisualElement
         {
@@ -24,6 +25,7 @@ namespace Telbera.MobileAction.iOS.Renderers
                 Colors = new[] { FormsGradient.GetStartColor(element).ToCGColor(), FormsGradient.GetEndColor(element).ToCGColor() },
             };
             renderer.Layer.InsertSublayer(gradient, 0);
+            element.SizeChanged += (sender, e) => gradient.Frame = renderer.Bounds;
         }
     }
 }
