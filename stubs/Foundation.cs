@@ -149,11 +149,12 @@ public class NSData : NSObject
 	public static NSData FromArray(byte[] buffer) => new NSData { Bytes = (byte[])buffer.Clone() };
 	public static NSData FromFile(string path) => File.Exists(path) ? new NSData { Bytes = File.ReadAllBytes(path) } : null;
 
-	// Only file URLs (the picker's) are read.
-	public static NSData FromUrl(NSUrl url) => url.IsFileUrl ? FromFile(url.Path) : null;
+	// Only file URLs (the picker's) are read: outside the sandbox, while their security-scoped access is open.
+	public static NSData FromUrl(NSUrl url) => url.IsFileUrl && (url.Accessing || url.Path.StartsWith(Sandbox.Root)) ? FromFile(url.Path) : null;
 
 	public nuint Length => (nuint)Bytes.Length;
 	public byte[] ToArray() => (byte[])Bytes.Clone();
+	public NSString ToString(NSStringEncoding encoding) => new NSString(System.Text.Encoding.UTF8.GetString(Bytes));
 
 	// Reads from the start of the data; writes (NSMutableData only) append.
 	public Stream AsStream() => this is NSMutableData mutable ? new AppendingStream(mutable) : new MemoryStream(Bytes, false);
@@ -172,12 +173,23 @@ public class NSMutableData : NSData
 {
 }
 
+public enum NSStringEncoding : ulong
+{
+	UTF8 = 4,
+}
+
 public class NSUrl : NSObject
 {
 	readonly Uri _uri;
 
+	// A string that is no URL (a space in it) makes iOS return nil, and Xamarin.iOS throw.
 	public NSUrl(string urlString)
 	{
+		if (urlString.Any(char.IsWhiteSpace))
+		{
+			throw new Exception("Could not initialize an instance of the type 'Foundation.NSUrl': the native 'initWithString:' method returned nil.");
+		}
+
 		AbsoluteString = urlString;
 		Uri.TryCreate(urlString, UriKind.Absolute, out _uri);
 	}
@@ -187,7 +199,8 @@ public class NSUrl : NSObject
 	public string Host => _uri?.Host;
 	public bool IsFileUrl => _uri != null && _uri.IsFile;
 	public string LastPathComponent => System.IO.Path.GetFileName(Path ?? AbsoluteString.TrimEnd('/'));
-	public bool StartAccessingSecurityScopedResource() => IsFileUrl;
+	internal bool Accessing { get; private set; }
+	public bool StartAccessingSecurityScopedResource() => Accessing = IsFileUrl;
 	public override string Description => AbsoluteString;
 
 	public string Path
@@ -199,9 +212,7 @@ public class NSUrl : NSObject
 		}
 	}
 
-	public void StopAccessingSecurityScopedResource()
-	{
-	}
+	public void StopAccessingSecurityScopedResource() => Accessing = false;
 }
 
 public class NSUrlRequest(NSUrl url) : NSObject

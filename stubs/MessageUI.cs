@@ -22,6 +22,16 @@ public class MFComposeResultEventArgs(MFMailComposeViewController controller, MF
 
 public class MFMailComposeViewController : UIViewController
 {
+	// Without a mail account iOS makes no composer, and Xamarin.iOS throws.
+	public MFMailComposeViewController()
+	{
+		if (!CanSendMail)
+		{
+			throw new Exception("Could not initialize an instance of the type 'MessageUI.MFMailComposeViewController': the native 'init' method returned nil.");
+		}
+	}
+
+	public static bool CanSendMail => DeviceFacts.MailAccountSet;
 	public event EventHandler<MFComposeResultEventArgs> Finished;
 
 	// Stand-in: what the mail holds.

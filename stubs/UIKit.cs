@@ -21,6 +21,7 @@ public static class DeviceFacts
 	public static string LocaleIdentifier = "en_US";
 	public static bool NetworkAvailable = true;
 	public static bool NotificationsAllowed = true;
+	public static bool MailAccountSet = true;
 }
 
 public class UIApplication : NSObject
@@ -210,7 +211,7 @@ public class UIApplication : NSObject
 			center.Delegate.WillPresentNotification(center, notification, options => Console.WriteLine($"[iOS] presented: {options}"));
 		}
 
-		Delegate.DidReceiveRemoteNotification(this, userInfo, result => { });
+		Delegate.DidReceiveRemoteNotification(this, userInfo, result => Console.WriteLine($"[iOS] remote notification handled: {result}"));
 	}
 }
 

@@ -233,6 +233,8 @@ public class UIButton : UIControl
 
 public class UILabel : UIView
 {
+	public UILabel() => UserInteractionEnabled = false;
+
 	public string Text { get; set; }
 	public UIColor TextColor { get; set; } = UIColor.Black;
 	public UIFont Font { get; set; } = UIFont.SystemFontOfSize(17);
@@ -356,8 +358,14 @@ public abstract class UIGestureRecognizer(Action action) : NSObject
 {
 	public UIView View { get; internal set; }
 
-	// Stand-in hook: the person's finger makes the gesture; its action runs.
-	public void PerformGesture() => action();
+	// Stand-in hook: the person's finger makes the gesture; its action runs where the view takes touches.
+	public void PerformGesture()
+	{
+		if (View?.UserInteractionEnabled != false)
+		{
+			action();
+		}
+	}
 }
 
 public class UITapGestureRecognizer(Action action) : UIGestureRecognizer(action)

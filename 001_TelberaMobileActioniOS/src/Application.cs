@@ -187,9 +187,8 @@ namespace Telbera.MobileAction.iOS {
         }
         public override void RegisteredForRemoteNotifications (UIApplication application, NSData deviceToken)
         {
-            // Strips angle brackets and spaces from the token text, so "<ab12 cd34>" becomes
-            // "ab12cd34".
-            var token = deviceToken.ToString ().Trim ('<').Trim ('>').Replace (" ", string.Empty);
+            // The token's bytes as lower-case hex, so bytes AB 12 CD 34 become "ab12cd34".
+            var token = Convert.ToHexString (deviceToken.ToArray ()).ToLowerInvariant ();
             DeviceInstallationService.Token = token;
             // Registration runs after the token is stored, so it uses the new token.
             NotificationRegistrationService.RegisterDevice ();
@@ -243,11 +242,12 @@ namespace Telbera.MobileAction.iOS {
                 while (!isAllDataLoaded) {
                     Logger.LogInfo ("POST data is being synced...");
                     await Task.Delay (500);
-                    isAllDataLoaded = Convert.ToBoolean (Preferences.Get (Constants.IsAllDataLoaded, string.Empty));
+                    isAllDataLoaded = Convert.ToBoolean (Preferences.Get (Constants.IsAllDataLoaded, bool.FalseString));
                     notificationFlag = false;
                 }
             }
             Preferences.Set (Constants.IsRunEventTrigger, true);
+            completionHandler (UIBackgroundFetchResult.NewData);
             // Returning here skips the CommandType reset at the end.
             if (string.IsNullOrWhiteSpace (notificationAlert)) {
                 return;

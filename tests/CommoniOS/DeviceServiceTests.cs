@@ -45,15 +45,34 @@ public class DeviceServiceTests
     }
 
     [Theory]
-    [InlineData(true)]
-    [InlineData(false)]
-    public void SendEmailPresentsMailUntilDone(bool exists)
+    [InlineData("photo.png", "image/png")]
+    [InlineData("photo", "image/")]
+    [InlineData(null, null)]
+    public void SendEmailPresentsMailUntilDone(string name, string mimeType)
     {
-        _device.SendEmail("a@b.c", "Plan", "See photo", NewFile(exists ? "photo.png" : "none.png", exists));
+        _device.SendEmail("a@b.c", "Plan", "See photo", NewFile(name ?? "none.png", name != null));
         var mail = Composer();
         Assert.Equal(("a@b.c", "Plan", "See photo"), (mail.ToRecipients.Single(), mail.Subject, mail.MessageBody));
-        Assert.Equal(exists ? new[] { "image/png" } : new string[0], mail.Attachments.Select(a => a.MimeType));
+        Assert.Equal(name != null ? new[] { (mimeType, "photo") } : new (string, string)[0], mail.Attachments.Select(a => (a.MimeType, a.FileName)));
         AssertDismissedWhenFinished(mail);
+    }
+
+    [Fact]
+    public void NoMailIsComposedWithoutAMailAccount()
+    {
+        DeviceFacts.MailAccountSet = false;
+        try
+        {
+            _device.SendEmail("a@b.c", "Plan", "See photo", NewFile("photo.png", true));
+            _device.SendEmailNew("a@b.c", "Plan", "Files", null);
+        }
+        finally
+        {
+            DeviceFacts.MailAccountSet = true;
+        }
+
+        TestHost.Run();
+        Assert.IsNotType<MFMailComposeViewController>(UIApplication.SharedApplication.KeyWindow?.RootViewController?.PresentedViewController);
     }
 
     [Fact]
@@ -63,14 +82,14 @@ public class DeviceServiceTests
         _device.SendEmailNew("a@b.c", "Plan", "Files", files);
         var mail = Composer();
         var a = Assert.Single(mail.Attachments);
-        Assert.Equal(("image/jpeg", Path.Combine(_home, "a")), (a.MimeType, a.FileName));
+        Assert.Equal(("image/jpeg", "a"), (a.MimeType, a.FileName));
         AssertDismissedWhenFinished(mail);
     }
 
     [Fact]
     public void MakeCallOpensTelUrl()
     {
-        Assert.Contains("[iOS] open URL: tel://0123456789", TestHost.Printed(() => _device.MakeCall("0123456789")));
+        Assert.Contains("[iOS] open URL: tel://+440123456789", TestHost.Printed(() => _device.MakeCall("+44 (0123) 456789")));
     }
 
     string NewFile(string name, bool exists)

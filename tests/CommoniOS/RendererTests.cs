@@ -26,6 +26,9 @@ public class RendererTests
         Assert.Equal((true, true, Color.Red.ToUIColor()), (box.IsChecked, button.Selected, button.TitleColor(0)));
         button.SendActionForControlEvents(UIControlEvent.TouchUpInside);
         Assert.Equal((false, false, Color.Blue.ToUIColor()), (box.IsChecked, button.Selected, button.TitleColor(0)));
+        box.IsChecked = true;
+        Assert.True(button.Selected);
+        Assert.True(Render<CheckBoxRenderer>(new CheckBox { IsChecked = true }).Control.Selected);
     }
 
     [Fact]

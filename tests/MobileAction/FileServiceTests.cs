@@ -29,7 +29,8 @@ public class FileServiceTests
 
         _fileService.Save(notification, null);
 
-        Assert.EndsWith(",]", File.ReadAllText(log));
+        var seeded = Newtonsoft.Json.JsonConvert.SerializeObject(new NotificationData());
+        Assert.Equal(seeded[..^3] + ",{\"TextMessage\":\"Hi\"}]", File.ReadAllText(log));
     }
 
     [Theory]

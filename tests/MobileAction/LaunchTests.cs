@@ -31,7 +31,7 @@ public class LaunchTests
         Assert.IsType<MasterPage>(App.Current.MainPage);
         Assert.Contains("[iOS] showing Home", printed);
         Assert.IsType<NotificationReceiver>(UNUserNotificationCenter.Current.Delegate);
-        Assert.Contains("[iOS] authorization asked: Badge, Sound, Alert", printed);
+        Assert.Equal(2, System.Text.RegularExpressions.Regex.Matches(printed, @"\[iOS\] authorization asked: Badge, Sound, Alert").Count);
         Assert.Matches("^[0-9a-f]{64}$", Xamarin.Forms.DependencyService.Get<IDeviceInstallationService>().Token);
         var validate = ServicePointManager.ServerCertificateValidationCallback;
         Assert.True(validate(null, null, null, SslPolicyErrors.None));
@@ -86,7 +86,7 @@ public class LaunchTests
         Assert.True(Preferences.Get(Constants.IsHandleLogout, false));
         Assert.True(ProvidersManager.Instance.IsLoggedInAsync().Result);
 
-        var printed = TestHost.Printed(() => { }, 1.5);
+        var printed = TestHost.Printed(() => TestHost.RunUntil(() => application.BackgroundTaskCount == 0), 0);
         Assert.False(ProvidersManager.Instance.IsLoggedInAsync().Result);
         Assert.Empty(NSHttpCookieStorage.SharedStorage.Cookies);
         Assert.Equal(0, application.BackgroundTaskCount);

@@ -61,21 +61,26 @@ public class PushTests : System.IDisposable
         Assert.DoesNotContain("scheduled", badData);
     }
 
-    [Fact]
-    public void ALoggedInRemoteNotificationWaitsForTheDataThenAnnouncesIt()
+    [Theory]
+    [InlineData("False")]
+    [InlineData(null)]
+    public void ALoggedInRemoteNotificationWaitsForTheDataThenAnnouncesIt(string dataLoaded)
     {
         var appDelegate = AppHost.Launch(_cloud.Uri);
         ProvidersManager.Instance.AddSettingAsync(Constants.ADFSUser, "anna").Wait();
-        Preferences.Set(Constants.IsAllDataLoaded, "False");
+        Preferences.Set(Constants.IsAllDataLoaded, dataLoaded);
         var alert = AppHost.Dict("title", "Plan", "body", "Updated");
+        UIBackgroundFetchResult? fetched = null;
 
-        appDelegate.DidReceiveRemoteNotification(_application, AppHost.Dict("aps", AppHost.Dict("alert", alert, "content-available", 1)), result => { });
+        appDelegate.DidReceiveRemoteNotification(_application, AppHost.Dict("aps", AppHost.Dict("alert", alert, "content-available", 1)), result => fetched = result);
         TestHost.Run(1);
         Assert.Equal("push", Preferences.Get(Constants.CommandType, ""));
+        Assert.Null(fetched);
         Preferences.Set(Constants.IsAllDataLoaded, "True");
         var printed = TestHost.Printed(() => { }, 1);
 
         Assert.Contains("scheduled: title=MobileAction Loaded, body=New data has been loaded", printed);
+        Assert.Equal(UIBackgroundFetchResult.NewData, fetched);
         Assert.Equal("", Preferences.Get(Constants.CommandType, null));
         Assert.True(Preferences.Get(Constants.IsRunEventTrigger, false));
     }
@@ -89,7 +94,7 @@ public class PushTests : System.IDisposable
         appDelegate.DidReceiveRemoteNotification(_application, AppHost.Dict("aps", AppHost.Dict("content-available", 1)), result => { });
         TestHost.Run(9);
         Assert.False(Preferences.Get(Constants.IsRunEventTrigger, true));
-        var printed = TestHost.Printed(() => { }, 1.5);
+        var printed = TestHost.Printed(() => TestHost.RunUntil(() => Preferences.Get(Constants.IsRunEventTrigger, false)), 0);
 
         Assert.True(Preferences.Get(Constants.IsRunEventTrigger, false));
         Assert.Equal("push", Preferences.Get(Constants.CommandType, ""));
@@ -134,6 +139,7 @@ public class PushTests : System.IDisposable
         NotificationService.ReceiveNotification("Document", message, null);
         TestHost.Run(1);
         Assert.False(File.Exists(downloaded));
+        Assert.Contains("[Error]", TestHost.Printed(() => NotificationService.ReceiveNotification("Document", message.Replace("D7", "D8"), null), 1));
     }
 
     public void Dispose()

@@ -75,7 +75,8 @@ namespace Telbera.MobileAction.iOS.DependencyService
                 using (var destination = new NSMutableData())
                 using (var writer = new StreamWriter(destination.AsStream()))
                 {
-                    writer.Write(source.ToString());
+                    writer.Write(new StreamReader(source).ReadToEnd());
+                    writer.Flush();
                     data = destination;
 
                     // Store notifications into a file
@@ -98,8 +99,8 @@ namespace Telbera.MobileAction.iOS.DependencyService
                     var current = file.Length - 3;
 
                     // Add new line of json document
-                    var newFile = file.ToString().Remove((int) current, 3);
-                    var newJson = GetFile(data.ToString());
+                    var newFile = file.ToString(NSStringEncoding.UTF8).ToString().Remove((int) current, 3);
+                    var newJson = data.ToString(NSStringEncoding.UTF8);
                     // The entry is wrapped as a comma, the JSON, then "]", so it continues an
                     // array whose closing characters were cut. For example, newJson "{..}" gives
                     // ",{..}]".
@@ -114,7 +115,7 @@ namespace Telbera.MobileAction.iOS.DependencyService
                     var sendData = new NSMutableData();
                     using (var wrt = new StreamWriter(sendData.AsStream()))
                     {
-                        wrt.Write(dataNotification + notification);
+                        wrt.Write(newFile + notification);
                     }
 
                     data = sendData;
@@ -207,7 +208,9 @@ namespace Telbera.MobileAction.iOS.DependencyService
                                 return;
                             }
 
+                            e.Urls[0].StartAccessingSecurityScopedResource();
                             var data = NSData.FromUrl(e.Urls[0]);
+                            e.Urls[0].StopAccessingSecurityScopedResource();
                             taskCompletionSource.SetResult(new Attachment
                             {
                                 AttachmentType = AttachmentType.File,
@@ -264,7 +267,9 @@ namespace Telbera.MobileAction.iOS.DependencyService
                     {
                         args.DocumentPicker.DidPickDocumentAtUrls += (o, e) =>
                         {
+                            e.Urls[0].StartAccessingSecurityScopedResource();
                             var data = NSData.FromUrl(e.Urls[0]);
+                            e.Urls[0].StopAccessingSecurityScopedResource();
                             taskCompletionSource.SetResult(new Attachment
                             {
                                 AttachmentType = AttachmentType.File,
@@ -333,6 +338,10 @@ namespace Telbera.MobileAction.iOS.DependencyService
                             secureFileCoordinator.CoordinateRead(url, NSFileCoordinatorReadingOptions.ForUploading,
                                 out error, urlsAction);
                             url.StopAccessingSecurityScopedResource();
+                            if (error != null)
+                            {
+                                taskCompletionSource.SetResult(null);
+                            }
                         }
                         else
                         {

@@ -2,6 +2,7 @@ using System;
 using Telbera.CloudSync.Common;
 using Telbera.CloudSync.Common.CloudPersistence;
 using Telbera.CloudSync.Common.FileCloudPersistence;
+using Telbera.Common.Logger;
 using Telbera.MobileAction.ContentPages;
 using Telbera.MobileAction.DependencyService;
 using Telbera.MobileAction.Helpers;
@@ -56,8 +57,8 @@ namespace Telbera.MobileAction.iOS.DependencyService
         private bool _hasNotificationsPermission;
 
         /// <summary>
-        /// Badge authorization is requested only on iOS 10 and later, but remote registration
-        /// happens on every version.
+        /// Badge, alert and sound authorization is requested only on iOS 10 and later, but remote
+        /// registration happens on every version.
         /// </summary>
         public void Initialize()
         {
@@ -66,7 +67,7 @@ namespace Telbera.MobileAction.iOS.DependencyService
             if (UIDevice.CurrentDevice.CheckSystemVersion(10, 0))
             {
                 var center = UNUserNotificationCenter.Current;
-                center.RequestAuthorization(UNAuthorizationOptions.Badge, (approved, err) =>
+                center.RequestAuthorization(UNAuthorizationOptions.Badge | UNAuthorizationOptions.Alert | UNAuthorizationOptions.Sound, (approved, err) =>
                     {
                         _hasNotificationsPermission = approved;
                     });
@@ -122,8 +123,8 @@ namespace Telbera.MobileAction.iOS.DependencyService
                 // Makes sure non-duplicate documents are downloaded and written to json file for tracked documents
                 if (values.Notification[0].OpenDocument)
                 {
-                    // PullListFiles is async void, so its failures are not seen by this method,
-                    // which continues without waiting.
+                    // PullListFiles is async void and logs its own failures, so this method
+                    // continues without waiting.
                     PullListFiles(values.Notification[0].DocumentParameters[0].DocumentNumber);
                 }
 
@@ -164,42 +165,49 @@ namespace Telbera.MobileAction.iOS.DependencyService
 
         /// <summary>
         /// Downloads the document from blob storage, then opens every tracked file recorded for
-        /// that document number.
+        /// that document number. A failed download or pull is logged.
         /// </summary>
         private async void PullListFiles(string documentNumber)
         {
-            var pathManager = global::Xamarin.Forms.DependencyService.Get<IPathManager>();
-            var filesLocation = pathManager.GetPath(IPathManager.DataFilesPath);
-            var fileService = new FileService();
-
-            var uri = App.BlobServiceClient.NewUri(documentNumber);
-
-            var blobJsonString = await App.BlobServiceClient.GetBlobDataAsync(uri);
-            
-            await new DocumentFinderService(filesLocation, pathManager.BlobDocumentQueuesPath).PullAsync(documentNumber, blobJsonString, new System.Progress<AzureFileDownloadProgress>(report =>
+            try
             {
-                System.Diagnostics.Debug.WriteLine($"File={report.FileName ?? "unknown"}, Bytes={report.Bytes.FriendlyBytes()}");
-            }));
+                var pathManager = global::Xamarin.Forms.DependencyService.Get<IPathManager>();
+                var filesLocation = pathManager.GetPath(IPathManager.DataFilesPath);
+                var fileService = new FileService();
+
+                var uri = App.BlobServiceClient.NewUri(documentNumber);
+
+                var blobJsonString = await App.BlobServiceClient.GetBlobDataAsync(uri);
             
-            Device.BeginInvokeOnMainThread(
-                async () =>
+                await new DocumentFinderService(filesLocation, pathManager.BlobDocumentQueuesPath).PullAsync(documentNumber, blobJsonString, new System.Progress<AzureFileDownloadProgress>(report =>
                 {
-                    var azureFileJson = new AzureFileOrganiser(documentNumber).OpenAzureFileJson;
-
-                    foreach (var track in azureFileJson.TrackedDocuments)
+                    System.Diagnostics.Debug.WriteLine($"File={report.FileName ?? "unknown"}, Bytes={report.Bytes.FriendlyBytes()}");
+                }));
+            
+                Device.BeginInvokeOnMainThread(
+                    async () =>
                     {
-                        var fileEnt = track.BlobKey.GetFileMetadata(CryptoEngine.Key);
-                        var downloadPath = filesLocation + "/" + fileEnt.FileFullName;
+                        var azureFileJson = new AzureFileOrganiser(documentNumber).OpenAzureFileJson;
 
-                        var viewModel = new ViewFileViewModel();
+                        foreach (var track in azureFileJson.TrackedDocuments)
+                        {
+                            var fileEnt = track.BlobKey.GetFileMetadata(CryptoEngine.Key);
+                            var downloadPath = filesLocation + "/" + fileEnt.FileFullName;
 
-                        viewModel.File = downloadPath;
+                            var viewModel = new ViewFileViewModel();
 
-                        // Each open is queued as a further main-thread call, so the files open
-                        // after the loop has finished.
-                        Device.BeginInvokeOnMainThread(() => { fileService.Open(downloadPath); });
-                    }
-                });
+                            viewModel.File = downloadPath;
+
+                            // Each open is queued as a further main-thread call, so the files open
+                            // after the loop has finished.
+                            Device.BeginInvokeOnMainThread(() => { fileService.Open(downloadPath); });
+                        }
+                    });
+            }
+            catch (Exception ex)
+            {
+                Logger.LogError(ex);
+            }
         }
     }
 }

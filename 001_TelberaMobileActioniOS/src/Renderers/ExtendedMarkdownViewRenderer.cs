@@ -16,6 +16,11 @@ namespace Telbera.MobileAction.iOS.Renderers
         protected override void OnElementChanged(VisualElementChangedEventArgs e)
         {
             base.OnElementChanged(e);
+            if (e.OldElement is ExtendedMarkdownView oldElement)
+            {
+                oldElement.PropertyChanged -= OnElementPropertyChanged;
+            }
+
             // A renderer detached from its element has nothing to subscribe to.
             if (Element is null)
             {

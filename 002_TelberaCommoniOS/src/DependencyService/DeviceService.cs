@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using Telbera.Common.DependencyService;
 using Telbera.Common.iOS.Code;
@@ -32,10 +33,15 @@ namespace Telbera.Common.iOS.DependencyService
 
         /// <summary>
         /// Opens the mail composer with one recipient and at most one attachment sent as an image
-        /// type.
+        /// type. Without a mail account on the device nothing is sent.
         /// </summary>
         public void SendEmail(string toEmail, string subject, string text, string filePath)
         {
+            if (!MFMailComposeViewController.CanSendMail)
+            {
+                return;
+            }
+
             var controller = new MFMailComposeViewController();
             controller.SetSubject(subject);
 
@@ -47,11 +53,10 @@ namespace Telbera.Common.iOS.DependencyService
 
             if (data != null)
             {
-                // Only the first dot is used: "a.b.png" gives name "a" and type "b"; a path with
-                // no dot throws on fileParts[1].
-                var fileParts = filePath.Split('.');
-                var fileName = fileParts[0];
-                var fileType = fileParts[1];
+                // The file's name without its last extension, and that extension as the type:
+                // "/x/a.b.png" gives name "a.b" and type "png"; a file with no extension gives "".
+                var fileName = Path.GetFileNameWithoutExtension(filePath);
+                var fileType = Path.GetExtension(filePath).TrimStart('.');
 
                 controller.AddAttachmentData(data, "image/"+fileType, fileName);
             }
@@ -79,7 +84,7 @@ namespace Telbera.Common.iOS.DependencyService
 
         /// <summary>
         /// Like SendEmail but accepts several files; a null or empty list sends the mail with no
-        /// attachment.
+        /// attachment. Without a mail account on the device nothing is sent.
         /// </summary>
         public void SendEmailNew(string toEmail, string subject, string text, List<string> filePaths)
         {
@@ -90,15 +95,18 @@ namespace Telbera.Common.iOS.DependencyService
                 {
                     foreach (var filePath in filePaths)
                     {
-                        // Title is the text before the first dot, which includes any directory
-                        // part of the path.
-                        var fileParts = filePath.Split('.');
-                        var fileName = fileParts[0];
+                        // Title is the file's name without its last extension.
+                        var fileName = Path.GetFileNameWithoutExtension(filePath);
 
                         var item = new QlPreviewItemFileSystem(fileName, filePath);
                         items.Add(item);
                     }
                 }
+            }
+
+            if (!MFMailComposeViewController.CanSendMail)
+            {
+                return;
             }
 
             var controller = new MFMailComposeViewController();
@@ -142,9 +150,9 @@ namespace Telbera.Common.iOS.DependencyService
 
         public void MakeCall(string phoneNumber)
         {
-            // The number goes into the URL unescaped, so spaces or other symbols can make NSUrl
+            // Only digits and "+" go into the URL, so spaces or brackets cannot make NSUrl
             // creation fail.
-            UIApplication.SharedApplication.OpenUrl(new NSUrl("tel://" + phoneNumber));
+            UIApplication.SharedApplication.OpenUrl(new NSUrl("tel://" + string.Concat(phoneNumber.Where(c => char.IsDigit(c) || c == '+'))));
         }
 
         /// <summary>

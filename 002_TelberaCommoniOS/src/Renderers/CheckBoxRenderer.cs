@@ -61,9 +61,10 @@ namespace Telbera.Common.iOS.Renderers
                 UpdateBackgroundColor (e.NewElement);
             }
 
-            // Runs for every element change, including the first, so text, colour and font match
-            // the element at once.
+            // Runs for every element change, including the first, so text, colour, font and
+            // checked state match the element at once.
             ResizeText ();
+            UpdateIsChecked (Element);
         }
 
         protected override void OnElementPropertyChanged (object sender, System.ComponentModel.PropertyChangedEventArgs e)
@@ -76,6 +77,8 @@ namespace Telbera.Common.iOS.Renderers
                 e.PropertyName.Equals (Label.TextColorProperty.PropertyName) ||
                 e.PropertyName.Equals (Label.TextProperty.PropertyName))
                 ResizeText ();
+            else if (e.PropertyName.Equals (CheckBox.IsCheckedProperty.PropertyName))
+                UpdateIsChecked (Element);
         }
 
         /// <summary>
@@ -121,6 +124,7 @@ namespace Telbera.Common.iOS.Renderers
 
         private void UpdateIsChecked(CheckBox checkBox)
         {
+            Control.Selected = checkBox.IsChecked;
         }
 
         /// <summary>

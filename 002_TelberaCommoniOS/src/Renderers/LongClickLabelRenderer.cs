@@ -16,20 +16,20 @@ namespace Telbera.Common.iOS.Renderers
         {
             base.OnElementChanged(e);
 
-            if (Control == null)
+            if (Control == null || e.OldElement != null)
                 return;
 
-            var element = (LongClickLabel)Element;
-            // Recognizers are added on every element change, so a reused renderer can end up with
-            // duplicate handlers on the same control.
+            // Recognizers are added with the first element only, and they call whichever element
+            // the renderer has when the gesture happens. A label takes no touches until enabled.
+            Control.UserInteractionEnabled = true;
             var longPressRecognizer = new UILongPressGestureRecognizer(() =>
             {
-                element.OnLongPress();
+                ((LongClickLabel)Element)?.OnLongPress();
             });
 
             var tapRecognizer = new UITapGestureRecognizer(() =>
             {
-                element.OnTap();
+                ((LongClickLabel)Element)?.OnTap();
             });
 
             // Both recognizers sit on one control; a long press fires OnLongPress, a plain tap

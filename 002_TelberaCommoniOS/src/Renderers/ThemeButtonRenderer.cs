@@ -59,11 +59,10 @@ namespace Telbera.Common.iOS.Renderers
                 if (Control == null || Element == null)
                     return;
 
-                // The flag makes the layer insert only once, so its frame is fixed at the first
-                // drawn rect and does not follow later resizes.
+                // The flag makes the layer insert only once; its frame follows each drawn rect.
+                _gradient.Frame = rect;
                 if (FormsGradient.GetHasGradient(Element) && !_isGradientAdded)
                 {
-                    _gradient.Frame = rect;
                     // Index 0 keeps the gradient below the title and image layers.
                     Control.Layer.InsertSublayer(_gradient, 0);
                     _isGradientAdded = true;
@@ -106,6 +105,10 @@ namespace Telbera.Common.iOS.Renderers
 
                 if (Control == null || Element == null)
                     return;
+
+                // A new size redraws the button, so the gradient is fitted to it.
+                if (e.PropertyName == VisualElement.WidthProperty.PropertyName || e.PropertyName == VisualElement.HeightProperty.PropertyName)
+                    SetNeedsDisplay();
             }
             catch (Exception)
             {
