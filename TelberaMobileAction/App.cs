@@ -13,7 +13,7 @@ namespace Telbera.MobileAction
     /// </summary>
     public class App : Application
     {
-        public static DependencyResolver DepencyResolver { get; } = new DependencyResolver();
+        public static DependencyResolver DependencyResolver { get; } = new DependencyResolver();
 
         /// <summary>
         /// When true, FileService opens a file as a modal page itself; otherwise it messages the main page.
@@ -48,7 +48,7 @@ namespace Telbera.MobileAction
         public static void PerformCloudLogout(Action signOut)
         {
             signOut();
-            DepencyResolver.Resolve<IAdalAuthenticator>()?.ClearADFS();
+            DependencyResolver.Resolve<IAdalAuthenticator>()?.ClearADFS();
         }
 
         private static void OnNotificationReceived(object sender, EventArgs e)

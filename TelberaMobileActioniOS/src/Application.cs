@@ -107,8 +107,8 @@ namespace Telbera.MobileAction.iOS {
             base.DidEnterBackground (application);
             try {
                 var time = DateTime.Now.TimeOfDay;
-                var staringtime = _startedTime.TimeOfDay;
-                int result = TimeSpan.Compare (time.Add (new TimeSpan (0, 0, 0)), staringtime.Add (new TimeSpan (0, -2, 0)));
+                var startingTime = _startedTime.TimeOfDay;
+                int result = TimeSpan.Compare (time.Add (new TimeSpan (0, 0, 0)), startingTime.Add (new TimeSpan (0, -2, 0)));
                 if (result is 1) {
                     // The background task keeps the app alive while the flags are written and the
                     // cloud logout runs. Its expiry handler does nothing.
@@ -120,7 +120,7 @@ namespace Telbera.MobileAction.iOS {
                         Preferences.Set (Constants.IsHandleLogout, true);
                         // Logout starts at least one second after the flags above are written.
                         Thread.Sleep (1000);
-                        MobileAction.App.PerformCloudLogout (App.DepencyResolver.Resolve ().OfflineCloudPortableSignout);
+                        MobileAction.App.PerformCloudLogout (App.DependencyResolver.Resolve ().OfflineCloudPortableSignout);
                     }).ContinueWith ((task) => {
                         // Runs whether the logout finished or threw, on the synchronization
                         // context captured here.
@@ -139,8 +139,8 @@ namespace Telbera.MobileAction.iOS {
         {
             base.WillTerminate (application);
             var time = DateTime.Now.TimeOfDay;
-            var staringtime = _startedTime.TimeOfDay;
-            int result = TimeSpan.Compare (time.Add (new TimeSpan (0, 0, 0)), staringtime.Add (new TimeSpan (0, -2, 0)));
+            var startingTime = _startedTime.TimeOfDay;
+            int result = TimeSpan.Compare (time.Add (new TimeSpan (0, 0, 0)), startingTime.Add (new TimeSpan (0, -2, 0)));
             if (result is 1) {
                 var taskID = application.BeginBackgroundTask (() => { });
                 Task.Factory.StartNew (() => {
@@ -149,7 +149,7 @@ namespace Telbera.MobileAction.iOS {
                     Preferences.Set (Constants.IsHandleLogout, true);
                     Preferences.Set (Constants.IsRunEventTrigger, false);
                     Thread.Sleep (1000);
-                    MobileAction.App.PerformCloudLogout (App.DepencyResolver.Resolve ().OfflineCloudPortableSignout);
+                    MobileAction.App.PerformCloudLogout (App.DependencyResolver.Resolve ().OfflineCloudPortableSignout);
                 }).ContinueWith ((task) => {
                     application.EndBackgroundTask (taskID);
                 }, TaskScheduler.FromCurrentSynchronizationContext ());
@@ -212,9 +212,9 @@ namespace Telbera.MobileAction.iOS {
                                     ((JsonPushNotificationContent)notificationContent).body;
             }
             string silentPushState = "";
-            using var aps_d = userInfo.ObjectForKey (new NSString ("aps")) as NSDictionary;
-            if (aps_d is not null) {
-                using var silentPushNSObj = aps_d!.ObjectForKey (new NSString ("content-available"));
+            using var aps = userInfo.ObjectForKey (new NSString ("aps")) as NSDictionary;
+            if (aps is not null) {
+                using var silentPushNSObj = aps!.ObjectForKey (new NSString ("content-available"));
                 if (silentPushNSObj is not null) {
                     // A non-NSNumber value counts as 0. A missing key leaves the state as "".
                     silentPushState = (silentPushNSObj as NSNumber ?? new NSNumber (0)).Int32Value.ToString ();
@@ -226,7 +226,7 @@ namespace Telbera.MobileAction.iOS {
             Preferences.Set (Constants.IsRunEventTrigger, false);
             ProcessNotificationActions (userInfo);
             var notificationFlag = false;
-            var isLoggedIn = await App.DepencyResolver.Resolve ().IsLoggedInAsync ();
+            var isLoggedIn = await App.DependencyResolver.Resolve ().IsLoggedInAsync ();
             bool isAllDataLoaded = false;
             if (!isLoggedIn) {
                 await Task.Delay (10000);
@@ -255,26 +255,26 @@ namespace Telbera.MobileAction.iOS {
             // A content-available value of 1 gets the fixed Smart Plan text. Otherwise an alert
             // goes out only when notificationFlag is set.
             if (silentPushState.Equals ("1")) {
-                var not_alert = new UILocalNotification ();
-                not_alert.FireDate = NSDate.FromTimeIntervalSinceNow (1);
-                not_alert.AlertTitle = "MobileAction Loaded";
-                not_alert.AlertBody = "New data has been loaded in to the MobileAction Application.  Please proceed to \"Smart Plan\" page for addition details.";
-                not_alert.TimeZone = NSTimeZone.DefaultTimeZone;
-                not_alert.SoundName = UILocalNotification.DefaultSoundName;
+                var localNotification = new UILocalNotification ();
+                localNotification.FireDate = NSDate.FromTimeIntervalSinceNow (1);
+                localNotification.AlertTitle = "MobileAction Loaded";
+                localNotification.AlertBody = "New data has been loaded in to the MobileAction Application.  Please proceed to \"Smart Plan\" page for addition details.";
+                localNotification.TimeZone = NSTimeZone.DefaultTimeZone;
+                localNotification.SoundName = UILocalNotification.DefaultSoundName;
                 // Cancelling first leaves at most one pending local notification from this app. It
                 // fires one second later.
                 UIApplication.SharedApplication.CancelAllLocalNotifications ();
-                UIApplication.SharedApplication.ScheduleLocalNotification (not_alert);
+                UIApplication.SharedApplication.ScheduleLocalNotification (localNotification);
             }
             else if (notificationFlag) {
-                var not_alert = new UILocalNotification ();
-                not_alert.FireDate = NSDate.FromTimeIntervalSinceNow (1);
-                not_alert.AlertTitle = "MobileAction Loaded";
-                not_alert.AlertBody = notificationAlert;
-                not_alert.TimeZone = NSTimeZone.DefaultTimeZone;
-                not_alert.SoundName = UILocalNotification.DefaultSoundName;
+                var localNotification = new UILocalNotification ();
+                localNotification.FireDate = NSDate.FromTimeIntervalSinceNow (1);
+                localNotification.AlertTitle = "MobileAction Loaded";
+                localNotification.AlertBody = notificationAlert;
+                localNotification.TimeZone = NSTimeZone.DefaultTimeZone;
+                localNotification.SoundName = UILocalNotification.DefaultSoundName;
                 UIApplication.SharedApplication.CancelAllLocalNotifications ();
-                UIApplication.SharedApplication.ScheduleLocalNotification (not_alert);
+                UIApplication.SharedApplication.ScheduleLocalNotification (localNotification);
             }
             Preferences.Set (Constants.CommandType, "");
         }

@@ -54,11 +54,11 @@ namespace Telbera.Common.iOS.Code
         /// </summary>
         static void OnChange(NetworkReachabilityFlags flags)
         {
-            var chanaged = ReachabilityChanged;
+            var changed = ReachabilityChanged;
 
-            if (chanaged != null)
+            if (changed != null)
             {
-                chanaged(null, EventArgs.Empty);
+                changed(null, EventArgs.Empty);
             }
         }
     }

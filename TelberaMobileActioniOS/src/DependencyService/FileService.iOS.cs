@@ -179,7 +179,7 @@ namespace Telbera.MobileAction.iOS.DependencyService
         }
 
         /// <summary>
-        /// Method <c>ViewModelsPickDocument</c> opens the document picker to pick any document type.
+        /// Method <c>PickFile</c> opens the document picker to pick any document type.
         /// </summary>
         /// <returns>The document the user selected.</returns>
         public Task<Attachment> PickFile()
@@ -311,9 +311,9 @@ namespace Telbera.MobileAction.iOS.DependencyService
                     break;
 
                 default:
-                    var importMenu2 = new UIDocumentPickerViewController(new[] {UTType.Data},
+                    var documentPicker = new UIDocumentPickerViewController(new[] {UTType.Data},
                         UIDocumentPickerMode.Open);
-                    importMenu2.DidPickDocument += (s, e) =>
+                    documentPicker.DidPickDocument += (s, e) =>
                     {
                         var url = e.Url;
 
@@ -348,7 +348,7 @@ namespace Telbera.MobileAction.iOS.DependencyService
                             taskCompletionSource.SetResult(null);
                         }
                     };
-                    importMenu2.WasCancelled += (s, e) => { taskCompletionSource.SetResult(null); };
+                    documentPicker.WasCancelled += (s, e) => { taskCompletionSource.SetResult(null); };
 
                     Device.BeginInvokeOnMainThread(() =>
                     {
@@ -359,7 +359,7 @@ namespace Telbera.MobileAction.iOS.DependencyService
                             vc = vc.PresentedViewController;
                         }
 
-                        vc.PresentViewController(importMenu2, true, null);
+                        vc.PresentViewController(documentPicker, true, null);
                     });
                     break;
             }

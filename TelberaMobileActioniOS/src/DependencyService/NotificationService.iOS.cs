@@ -108,7 +108,7 @@ namespace Telbera.MobileAction.iOS.DependencyService
                 App.NotificationRequest = false;
             }
 
-            var cjson = JsonConvert.SerializeObject(eventArgs.Message, Newtonsoft.Json.Formatting.Indented);
+            var notificationJson = JsonConvert.SerializeObject(eventArgs.Message, Newtonsoft.Json.Formatting.Indented);
 
             if (eventArgs.Message != "Read Notification")
             {
@@ -136,7 +136,7 @@ namespace Telbera.MobileAction.iOS.DependencyService
                     if (PushNotificationOpenPages)
                     {
                         // Var to navigate to page from FileService notification
-                        Notification = cjson;
+                        Notification = notificationJson;
 
                         Device.BeginInvokeOnMainThread(() => { App.Current.MainPage = new MasterPage(PushNotificationPageName); });
                     }
@@ -191,8 +191,8 @@ namespace Telbera.MobileAction.iOS.DependencyService
 
                         foreach (var track in azureFileJson.TrackedDocuments)
                         {
-                            var fileEnt = track.BlobKey.GetFileMetadata(CryptoEngine.Key);
-                            var downloadPath = filesLocation + "/" + fileEnt.FileFullName;
+                            var fileMetadata = track.BlobKey.GetFileMetadata(CryptoEngine.Key);
+                            var downloadPath = filesLocation + "/" + fileMetadata.FileFullName;
 
                             var viewModel = new ViewFileViewModel();
 

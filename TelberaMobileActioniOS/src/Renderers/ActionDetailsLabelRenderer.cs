@@ -36,7 +36,7 @@ namespace Telbera.MobileAction.iOS.Renderers
         {
             // The click is tracked first, then the fixed site opens in the browser.
             AppCenterServices.GetTracker().Track("Link clicked");
-            App.DepencyResolver.Resolve<IBrowserService>().OpenBrowser("http://www.telbera.com");
+            App.DependencyResolver.Resolve<IBrowserService>().OpenBrowser("http://www.telbera.com");
         }
     }
 }

@@ -35,7 +35,7 @@ namespace Telbera.MobileAction.iOS.Renderers
         private void OnButtonClick()
         {
             // Opens the file picker through the resolved launcher.
-            App.DepencyResolver.Resolve<IFileLocationLauncher>().PickFile();
+            App.DependencyResolver.Resolve<IFileLocationLauncher>().PickFile();
         }
     }
 }

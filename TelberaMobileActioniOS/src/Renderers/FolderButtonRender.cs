@@ -34,7 +34,7 @@ namespace Telbera.MobileAction.iOS.Renderers
         private void OnButtonClick()
         {
             // Opens the folder picker through the resolved launcher.
-            App.DepencyResolver.Resolve<IFileLocationLauncher>().PickFolder();
+            App.DependencyResolver.Resolve<IFileLocationLauncher>().PickFolder();
         }
     }
 }
