@@ -206,15 +206,14 @@ namespace Telbera.MobileAction.iOS {
         {
             var notificationAlert = string.Empty;
             var notificationContent = NotificationHelper.GetPushNotificationContent (userInfo);
-            if (notificationContent is not null && notificationContent is JsonPushNotificationContent) {
+            if (notificationContent is not null) {
                 // A title of "Plan" and a body of "Updated" give "Plan:Updated".
-                notificationAlert = ((JsonPushNotificationContent)notificationContent).title + ":" +
-                                    ((JsonPushNotificationContent)notificationContent).body;
+                notificationAlert = notificationContent.title + ":" + notificationContent.body;
             }
             string silentPushState = "";
             using var aps = userInfo.ObjectForKey (new NSString ("aps")) as NSDictionary;
             if (aps is not null) {
-                using var silentPushNSObj = aps!.ObjectForKey (new NSString ("content-available"));
+                using var silentPushNSObj = aps.ObjectForKey (new NSString ("content-available"));
                 if (silentPushNSObj is not null) {
                     // A non-NSNumber value counts as 0. A missing key leaves the state as "".
                     silentPushState = (silentPushNSObj as NSNumber ?? new NSNumber (0)).Int32Value.ToString ();

@@ -86,16 +86,15 @@ namespace Telbera.Common.iOS.Renderers
         /// </summary>
         private void ResizeText ()
         {
-            // Casting to Label requires CheckBox to derive from Label; otherwise this throws.
-            UpdateTextColor ((Label)Element);
-            UpdateFont ((Label)Element);
-            UpdateText ((Label)Element);
+            UpdateTextColor (Element);
+            UpdateFont (Element);
+            UpdateText (Element);
         }
 
         private void UpdateBackgroundColor(VisualElement checkBox)
         {
             // Color.Default falls back to white instead of a transparent native background.
-            if (checkBox.BackgroundColor != Color.Default && Color.Default != null)
+            if (checkBox.BackgroundColor != Color.Default)
             {
                 Control.BackgroundColor = checkBox.BackgroundColor.ToUIColor ();
             } else {

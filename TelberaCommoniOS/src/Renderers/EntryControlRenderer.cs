@@ -22,12 +22,9 @@ namespace Telbera.Common.iOS.Renderers
             if (Control == null)
                 return;
 
-            var element = (EntryControl)Element;
-
-            UITextField nativeTextField = (UITextField)Control;
             // Tint is set once here, so a later TextColor change leaves the caret at the old
             // colour.
-            nativeTextField.TintColor = element.TextColor.ToUIColor();
+            Control.TintColor = Element.TextColor.ToUIColor();
         }
     }
 }

@@ -84,8 +84,8 @@ namespace Telbera.Common.iOS.Renderers
 
                 if (FormsGradient.GetHasGradient(Element))
                 {
-                    var startColor = ((Color)FormsGradient.GetStartColor(Element)).ToCGColor();
-                    var endColor = ((Color)FormsGradient.GetEndColor(Element)).ToCGColor();
+                    var startColor = FormsGradient.GetStartColor(Element).ToCGColor();
+                    var endColor = FormsGradient.GetEndColor(Element).ToCGColor();
                     var colors = new CGColor[] { startColor, endColor };
                     _gradient.Colors = colors;
                     // Requests a redraw so Draw can insert the layer with the new colours.

@@ -27,7 +27,7 @@ namespace Telbera.MobileAction.iOS.Renderers
                 return;
             }
 
-            (Element as ExtendedMarkdownView).PropertyChanged += OnElementPropertyChanged;
+            Element.PropertyChanged += OnElementPropertyChanged;
         }
 
         protected void OnElementPropertyChanged(object sender, PropertyChangedEventArgs e)

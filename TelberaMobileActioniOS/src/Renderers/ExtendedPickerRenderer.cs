@@ -22,7 +22,7 @@ namespace Telbera.MobileAction.iOS.Renderers
             var toolbar = Control.InputAccessoryView as UIToolbar;
             if (toolbar is not null)
             {
-                UIBarButtonItem[] items = toolbar!.Items;
+                UIBarButtonItem[] items = toolbar.Items;
                 items[0].TintColor = UIColor.Blue;
                 items[1].TintColor = UIColor.Blue;
             }

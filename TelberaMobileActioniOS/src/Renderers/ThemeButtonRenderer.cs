@@ -37,7 +37,7 @@ namespace Telbera.MobileAction.iOS.Renderers
             //HANDLING THEMING DIMENSIONS ON UI
 
             //BUTTON
-            if (Element as ThemeButton is not null && (Element as ThemeButton).StyleId == "Login")
+            if (Element is ThemeButton && Element.StyleId == "Login")
             {
                 Control.SetTitleColor(Xamarin.Forms.Color.Black.ToUIColor(), UIControlState.Normal);
             }
