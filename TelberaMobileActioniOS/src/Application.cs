@@ -108,7 +108,7 @@ namespace Telbera.MobileAction.iOS {
             try {
                 var time = DateTime.Now.TimeOfDay;
                 var startingTime = _startedTime.TimeOfDay;
-                int result = TimeSpan.Compare (time.Add (new TimeSpan (0, 0, 0)), startingTime.Add (new TimeSpan (0, -2, 0)));
+                int result = TimeSpan.Compare (time, startingTime.Add (new TimeSpan (0, -2, 0)));
                 if (result is 1) {
                     // The background task keeps the app alive while the flags are written and the
                     // cloud logout runs. Its expiry handler does nothing.
@@ -140,7 +140,7 @@ namespace Telbera.MobileAction.iOS {
             base.WillTerminate (application);
             var time = DateTime.Now.TimeOfDay;
             var startingTime = _startedTime.TimeOfDay;
-            int result = TimeSpan.Compare (time.Add (new TimeSpan (0, 0, 0)), startingTime.Add (new TimeSpan (0, -2, 0)));
+            int result = TimeSpan.Compare (time, startingTime.Add (new TimeSpan (0, -2, 0)));
             if (result is 1) {
                 var taskID = application.BeginBackgroundTask (() => { });
                 Task.Factory.StartNew (() => {
@@ -157,7 +157,6 @@ namespace Telbera.MobileAction.iOS {
         }
         void DefaultsChanged (NSNotification obj)
         {
-            var defaults = NSUserDefaults.StandardUserDefaults;
         }
         /// <summary>
         /// The action arrives under "data" as an AES-encrypted string. The key is AppId.Key,

@@ -31,7 +31,7 @@ namespace Telbera.MobileAction.iOS
         /// </summary>
         async void ClearAdfsToken()
         {
-            var newTempADFSUser = await ProvidersManager.Instance.GetADFSUserNameAsync();
+            await ProvidersManager.Instance.GetADFSUserNameAsync();
             await ProvidersManager.Instance.AddSettingAsync(Constants.ADFSUser, "");
         }
 

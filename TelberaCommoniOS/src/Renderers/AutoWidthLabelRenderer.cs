@@ -17,8 +17,6 @@ namespace Telbera.Common.iOS.Renderers
 
             if (Control == null)
                 return;
-
-            var element = (AutoWidthLabel)Element;
         }
     }
 }

@@ -32,8 +32,7 @@ namespace Telbera.Common.iOS.Renderers
             if (Element == null)
                 return;
 
-            var checkBox = Element;
-            UpdateBackgroundColor (checkBox);
+            UpdateBackgroundColor (Element);
         }
 
         public event System.ComponentModel.PropertyChangedEventHandler PropertyChanged;

@@ -43,8 +43,6 @@ namespace Telbera.Common.iOS.Renderers
 
             if (Control == null)
                 return;
-
-            var element = (ExtendedEditor)Element;
         }
     }
 }

@@ -20,8 +20,6 @@ namespace Telbera.Common.iOS.Renderers
             if (Control == null)
                 return;
 
-            var element = (TimePicker24Hour)Element;
-
             // The en_GB locale shows hours 00–23 with no AM/PM, whatever the device region.
             var locale = new NSLocale("en_GB");
             Control.InputView.BackgroundColor = UIColor.White;

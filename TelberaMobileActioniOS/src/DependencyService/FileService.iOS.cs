@@ -51,20 +51,15 @@ namespace Telbera.MobileAction.iOS.DependencyService
             // properties are all null and serialize as JSON nulls.
             if (!exists)
             {
-                if (exists == false)
+                var myJsonString = JsonConvert.SerializeObject(notifications);
+                var destinationData = new NSMutableData();
+                using (var writer = new StreamWriter(destinationData.AsStream()))
                 {
-                    var text = notifications;
-
-                    var myJsonString = JsonConvert.SerializeObject(text);
-                    var destinationData = new NSMutableData();
-                    using (var writer = new StreamWriter(destinationData.AsStream()))
-                    {
-                        writer.Write(myJsonString);
-                    }
-
-                    data = destinationData;
-                    FileWriteAllData(data, Path.Combine(documentsUrl.Path, fileName));
+                    writer.Write(myJsonString);
                 }
+
+                data = destinationData;
+                FileWriteAllData(data, Path.Combine(documentsUrl.Path, fileName));
             }
 
             // The append step runs only on iOS; on other platforms the method stops after the
@@ -82,19 +77,6 @@ namespace Telbera.MobileAction.iOS.DependencyService
                     // Store notifications into a file
                     var file = GetFile(Path.Combine(documentsUrl.Path, fileName));
 
-                    var returnedData = new NSMutableData();
-
-                    var returnedData2 = new NSMutableData();
-                    using (var reader = new StreamReader(returnedData2.AsStream()))
-                    {
-                        reader.ReadToEnd();
-                    }
-
-                    using (var wrt = new StreamWriter(returnedData.AsStream()))
-                    {
-                        wrt.Write(returnedData2);
-                    }
-
                     // Removes last line of json document
                     var current = file.Length - 3;
 
@@ -105,12 +87,6 @@ namespace Telbera.MobileAction.iOS.DependencyService
                     // array whose closing characters were cut. For example, newJson "{..}" gives
                     // ",{..}]".
                     var notification = $",{newJson}]";
-
-                    var dataNotification = new NSMutableData();
-                    using (var reader = new StreamReader(dataNotification.AsStream()))
-                    {
-                        reader.ReadToEnd();
-                    }
 
                     var sendData = new NSMutableData();
                     using (var wrt = new StreamWriter(sendData.AsStream()))

@@ -185,7 +185,7 @@ namespace Telbera.MobileAction.iOS.DependencyService
                 }));
             
                 Device.BeginInvokeOnMainThread(
-                    async () =>
+                    () =>
                     {
                         var azureFileJson = new AzureFileOrganiser(documentNumber).OpenAzureFileJson;
 
@@ -193,10 +193,6 @@ namespace Telbera.MobileAction.iOS.DependencyService
                         {
                             var fileMetadata = track.BlobKey.GetFileMetadata(CryptoEngine.Key);
                             var downloadPath = filesLocation + "/" + fileMetadata.FileFullName;
-
-                            var viewModel = new ViewFileViewModel();
-
-                            viewModel.File = downloadPath;
 
                             // Each open is queued as a further main-thread call, so the files open
                             // after the loop has finished.
