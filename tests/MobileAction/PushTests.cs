@@ -77,7 +77,7 @@ public class PushTests : System.IDisposable
         Assert.Equal("push", Preferences.Get(Constants.CommandType, ""));
         Assert.Null(fetched);
         Preferences.Set(Constants.IsAllDataLoaded, "True");
-        var printed = TestHost.Printed(() => { }, 1);
+        var printed = TestHost.Printed(() => TestHost.RunUntil(() => fetched != null));
 
         Assert.Contains("scheduled: title=MobileAction Loaded, body=New data has been loaded", printed);
         Assert.Equal(UIBackgroundFetchResult.NewData, fetched);
